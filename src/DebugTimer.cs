@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// The class is empty and declares no members.
+/// </summary>
+public class DebugTimer {
+}

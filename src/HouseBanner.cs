@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// No behaviour yet.
+/// </summary>
+public class HouseBanner : MonoBehaviour
+{
+
+}
