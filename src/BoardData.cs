@@ -76,7 +76,7 @@ public class BoardData
 	public int LevelId {
 		get {
 			if (levelId == 0) {
-				levelId = this.ToString().GetHashCode();
+				levelId = BitConverter.ToInt32(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(this.ToString())), 0);
 			}
 			return levelId;
 		}

@@ -1,0 +1,47 @@
+// Stand-in for the Unity engine's immediate-mode GUI (GUI, GUILayout, GUIContent, Event): it draws nothing.
+namespace UnityEngine
+{
+	public enum EventType { Repaint = 7 }
+
+	public class Event
+	{
+		public EventType type = EventType.Repaint;
+		public static Event current { get; internal set; } = new Event();
+	}
+
+	public class GUIContent
+	{
+		public string text;
+		public GUIContent(string text) { this.text = text; }
+	}
+
+	public class GUIStyle
+	{
+		// One line of 20 px for each 40 characters that fit across the width at 8 px each.
+		public float CalcHeight(GUIContent content, float width)
+		{
+			int perLine = Mathf.Max(1, (int)(width / 8f));
+			return 20f * Mathf.Max(1, Mathf.CeilToInt((content.text ?? "").Length / (float)perLine));
+		}
+	}
+
+	public class GUISkin
+	{
+		public GUIStyle label = new GUIStyle();
+	}
+
+	public static class GUI
+	{
+		public static GUISkin skin { get; } = new GUISkin();
+		public static Color color { get; set; } = Color.white;
+		public static Color contentColor { get; set; } = Color.white;
+		public static void Label(Rect position, string text) { }
+		public static void DrawTexture(Rect position, Texture image) { }
+	}
+
+	public static class GUILayout
+	{
+		public static void Label(string text) { }
+		public static bool Button(string text) { return false; }
+	}
+}
