@@ -419,7 +419,7 @@ public class LevelProgressMonitor : MonoBehaviour {
                     LevelSequenceController.controller.LoadNextLevel(justCompleted, 1);
                 }
                 // Return to the level packs screen and exit the whole 'force' state
-                else if (MenuManager.CurrentScreen == MenuManager.Screens.MainMenu && !isCurrentSceneLevelEditor) {
+                else if (MenuManager.CurrentScreen == MenuManager.Screens.Title && !isCurrentSceneLevelEditor) {
                     MenuManager.LoadMenu(MenuManager.Screens.LevelPacks);
                     forceCompleting = false;
                 }

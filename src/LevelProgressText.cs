@@ -57,7 +57,7 @@ public class LevelProgressText : MonoBehaviour {
 	void ShowProgressOnResume() {
 		//have to invalidate the animation invisible because hideAnimated gets called in the background, so the animations
 		//currently are not blocked on resume
-		if (MenuManager.CurrentScreen != MenuManager.Screens.MainMenu && 
+		if (MenuManager.CurrentScreen != MenuManager.Screens.Title && 
 			!isFadingOut && !TransitionsManager.Instance.IsLevelTransitionAnimating) {
 			StopAllCoroutines();
 			StartCoroutine(ShowProgressCoroutine(true));	
@@ -65,7 +65,7 @@ public class LevelProgressText : MonoBehaviour {
 	}
 	
 	void ShowProgress() {
-		if (MenuManager.CurrentScreen != MenuManager.Screens.MainMenu && 
+		if (MenuManager.CurrentScreen != MenuManager.Screens.Title && 
 			!showingProgress && !TransitionsManager.Instance.IsLevelTransitionAnimating) {
 			StartCoroutine(ShowProgressCoroutine());
 		}

@@ -72,7 +72,7 @@ public class SolveBoardOnLoad : MonoBehaviour
             var cell = solution.SolvedBoard.GetObjectById(move.ObjectIdentifier).Cell;
             
             // Get dispenser
-            Dispenser d = board.GetCell(cell.row, cell.col).GetCellObjectOfType<Dispenser>();
+            Dispenser d = ((Cell)board.GetCell(cell.row, cell.col)).GetCellObject<Dispenser>();
 
             if(d != null)
             {

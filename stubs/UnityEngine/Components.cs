@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Component, Behaviour, MonoBehaviour (coroutines, Invoke) and ScriptableObject.
+// Stand-in for the Unity engine's Component, Behaviour, MonoBehaviour (coroutines) and ScriptableObject.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -61,9 +61,7 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal readonly List<(string method, float time)> invokes = new List<(string, float)>();
 		internal bool started;
-		public bool useGUILayout = true;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.Start(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName, object value = null)
@@ -88,10 +86,6 @@ namespace UnityEngine
 			foreach (Coroutine c in coroutines) c.done = true;
 			coroutines.Clear();
 		}
-		public void Invoke(string methodName, float time) { invokes.Add((methodName, Time.time + time)); }
-		public void CancelInvoke() { invokes.Clear(); }
-		public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class ScriptableObject : Object

@@ -167,10 +167,6 @@ namespace UnityEngine
 	{
 		public float x, y, width, height;
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-		public float xMin { get { return x; } }
-		public float xMax { get { return x + width; } }
-		public float yMin { get { return y; } }
-		public float yMax { get { return y + height; } }
 	}
 
 	public struct Bounds
@@ -180,13 +176,7 @@ namespace UnityEngine
 		public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
 		public Vector3 min { get { return center - extents; } }
 		public Vector3 max { get { return center + extents; } }
-		public void Encapsulate(Vector3 p)
-		{
-			Vector3 lo = min, hi = max;
-			lo = new Vector3(Math.Min(lo.x, p.x), Math.Min(lo.y, p.y), Math.Min(lo.z, p.z));
-			hi = new Vector3(Math.Max(hi.x, p.x), Math.Max(hi.y, p.y), Math.Max(hi.z, p.z));
-			center = (lo + hi) * 0.5f; extents = (hi - lo) * 0.5f;
-		}
+
 	}
 
 	public struct Ray

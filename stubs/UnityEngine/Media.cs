@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0 }
 
 	public class AnimationClip : Object
 	{
@@ -19,32 +19,25 @@ namespace UnityEngine
 		internal WrapMode wrap;
 		public string name { get; internal set; }
 		public float normalizedTime { get { return start < 0 ? 0 : (Time.time - start) / length; } }
-		internal bool Playing { get { return start >= 0 && (wrap == WrapMode.Loop || wrap == WrapMode.PingPong || wrap == WrapMode.ClampForever || Time.time - start < length); } }
+		internal bool Playing { get { return start >= 0 && (wrap == WrapMode.Loop || wrap == WrapMode.PingPong || Time.time - start < length); } }
 	}
 
 	public class Animation : Behaviour
 	{
 		public AnimationClip clip;
 		public WrapMode wrapMode;
-		public AnimationClip[] clips = new AnimationClip[0];
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
-		public void AddClip(AnimationClip c, string name) { clips = Append(clips, c); states[name] = StateFor(c, name); }
-		static AnimationClip[] Append(AnimationClip[] a, AnimationClip c) { AnimationClip[] n = new AnimationClip[a.Length + 1]; a.CopyTo(n, 0); n[a.Length] = c; return n; }
+		public void AddClip(AnimationClip c, string name) { states[name] = StateFor(c, name); }
 		AnimationState StateFor(AnimationClip c, string name)
 		{
-			return new AnimationState { name = name, length = c != null && c.length > 0 ? c.length : 1f, wrap = c != null && c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode };
+			return new AnimationState { name = name, length = c.length > 0 ? c.length : 1f, wrap = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode };
 		}
 		public AnimationState this[string name]
 		{
 			get
 			{
-				if (!states.TryGetValue(name, out AnimationState s))
-				{
-					AnimationClip c = Array.Find(clips, k => k != null && k.name == name) ?? (clip != null && clip.name == name ? clip : null);
-					if (c == null) return null;
-					states[name] = s = StateFor(c, name);
-				}
+				if (!states.TryGetValue(name, out AnimationState s) && clip != null && clip.name == name) states[name] = s = StateFor(clip, name);
 				return s;
 			}
 		}
@@ -66,28 +59,22 @@ namespace UnityEngine
 	[Serializable]
 	public struct Keyframe
 	{
-		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
+		public float time, value;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; }
 	}
 
 	[Serializable]
 	public class AnimationCurve
 	{
 		public Keyframe[] keys = new Keyframe[0];
-		public AnimationCurve() { }
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-		// Hermite between keys, clamped outside them.
+		// Straight lines between keys, held flat outside them.
 		public float Evaluate(float t)
 		{
 			if (keys.Length == 0) return 0;
 			if (t <= keys[0].time) return keys[0].value;
 			for (int i = 1; i < keys.Length; i++)
-			{
-				Keyframe a = keys[i - 1], b = keys[i];
-				if (t > b.time) continue;
-				float dt = b.time - a.time, s = (t - a.time) / dt, s2 = s * s, s3 = s2 * s;
-				return (2 * s3 - 3 * s2 + 1) * a.value + (s3 - 2 * s2 + s) * a.outTangent * dt + (-2 * s3 + 3 * s2) * b.value + (s3 - s2) * b.inTangent * dt;
-			}
+				if (t <= keys[i].time)
+					return Mathf.Lerp(keys[i - 1].value, keys[i].value, (t - keys[i - 1].time) / (keys[i].time - keys[i - 1].time));
 			return keys[keys.Length - 1].value;
 		}
 	}
@@ -113,8 +100,7 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool loop, mute;
-		public float volume = 1f;
+		public bool loop;
 		float start = -1;
 		public void Play() { start = Time.time; Engine.Played.Add("sound " + (clip != null ? clip.name : name)); }
 		public void Stop() { start = -1; }

@@ -14,7 +14,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return objName; } set { objName = value; } }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
-		public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override bool Equals(object o) { return o is Object ? this == (Object)o : o == null && IsNull(this); }
 		public override int GetHashCode() { return base.GetHashCode(); }
 
@@ -77,7 +76,7 @@ namespace UnityEngine
 				{
 					if (b == typeof(Behaviour) || b == typeof(MonoBehaviour) || b == typeof(ScriptableObject)) break;
 					foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+						if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
 							list.Add(f);
 				}
 				return cache[t] = list.ToArray();

@@ -3,13 +3,12 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum FilterMode { Point, Bilinear }
 	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { ARGB32 = 5 }
 
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public Rect rect = new Rect(0, 0, 1, 1);
 
@@ -19,7 +18,6 @@ namespace UnityEngine
 		}
 		public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
 		public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
-		public float aspect { get { return pixelWidth / (float)pixelHeight; } }
 
 		// Orthographic: the view is orthographicSize world units from centre to top, centred on the camera.
 		public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -52,16 +50,14 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		Color[] pixels;
-		public TextureFormat format = TextureFormat.ARGB32;
 		Texture2D() { }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
-			this.width = width; this.height = height; this.format = format;
+			this.width = width; this.height = height;
 			pixels = new Color[width * height];
 		}
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
 		public void Apply() { }
 		// Loads image bytes: keeps a blank placeholder of the same size where the header gives it (PNG), else 2x2.
 		internal bool LoadImage(byte[] data)
@@ -126,7 +122,6 @@ namespace UnityEngine
 			}
 			set { sharedMaterial = value; ownMaterial = true; }
 		}
-		public Material[] materials { get { return new[] { material }; } }
 	}
 
 	public class MeshRenderer : Renderer { }

@@ -52,14 +52,17 @@ namespace UnityEngine
 				if (Live(b) && b.enabled && !b.started) { b.started = true; Messages.Send(b, "Start"); }
 			Step(typeof(WaitForFixedUpdate));
 			foreach (MonoBehaviour b in Behaviours()) if (Live(b) && b.enabled && b.started) Messages.Send(b, "Update");
-			foreach (MonoBehaviour b in Behaviours()) RunInvokes(b);
 			Step(null);
 			foreach (MonoBehaviour b in Behaviours()) if (Live(b) && b.enabled && b.started) Messages.Send(b, "LateUpdate");
 			Event.current = new Event();
 			foreach (MonoBehaviour b in Behaviours()) if (Live(b) && b.enabled && b.started) Messages.Send(b, "OnGUI");
 			Step(typeof(WaitForEndOfFrame));
-			foreach (Object o in destroyQueue.ToArray()) DestroyNow(o);
-			destroyQueue.Clear();
+			while (destroyQueue.Count > 0)
+			{
+				Object[] doomed = destroyQueue.ToArray();
+				destroyQueue.Clear();
+				foreach (Object o in doomed) DestroyNow(o);
+			}
 			Time.frameCount++;
 			Time.real += Time.step;
 			Time.scaled += Time.step * Time.timeScale;
@@ -78,7 +81,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject g in allObjects.ToArray()) if (g.transform.parent == null) DestroyNow(g);
 			allObjects.Clear(); destroyQueue.Clear(); pendingLoads.Clear();
-			Resources.registry.Clear(); Played.Clear(); Application.loadedLevel = 0;
+			Resources.registry.Clear(); Played.Clear();
 			Time.time = Time.realtimeSinceStartup = 0; Time.real = Time.scaled = 0; Time.frameCount = 0; Time.timeScale = 1; Time.deltaTime = Time.step;
 			Input.Clear();
 		}
@@ -88,19 +91,7 @@ namespace UnityEngine
 			foreach (GameObject g in SceneObjects().ToArray())
 				if (g.transform.parent == null && !g.keepOnLoad) DestroyNow(g);
 			SceneBuilder?.Invoke(op.level);
-			Application.loadedLevel = op.level;
 			op.isDone = true;
-		}
-
-		static void RunInvokes(MonoBehaviour b)
-		{
-			foreach (var inv in b.invokes.ToArray())
-			{
-				if (inv.time > Time.time || !Live(b)) continue;
-				b.invokes.Remove(inv);
-				MethodInfo m = Messages.Find(b.GetType(), inv.method, 0);
-				if (m != null) Messages.Invoke(b, m, null);
-			}
 		}
 
 		// Awake (then OnEnable) every component of an object that has just become active in the scene.
@@ -149,7 +140,7 @@ namespace UnityEngine
 		}
 		static void DestroyComponent(Component c, bool live)
 		{
-			if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); mb.CancelInvoke(); }
+			if (c is MonoBehaviour mb) mb.StopAllCoroutines();
 			if (live && c.awoken && c is Behaviour b && b.enabled) Messages.Send(c, "OnDisable");
 			if (c.awoken) Messages.Send(c, "OnDestroy");
 			c.destroyed = true;

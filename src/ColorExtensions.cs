@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public static class ColorExtensions
+{
+	/// <summary>
+	/// The same colour with its alpha replaced.
+	/// </summary>
+	public static Color WithAlpha(this Color color, float alpha)
+	{
+		color.a = alpha;
+		return color;
+	}
+}
