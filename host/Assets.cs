@@ -1,6 +1,8 @@
 // Loads the game's data (src/Resources, copied beside the program) into the assets its code reads.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using UnityEngine;
@@ -30,9 +32,23 @@ static class Assets
 		return settings;
 	}
 
+	/// <summary>Every language with a strings file (Language_NAME.json).</summary>
+	public static Language[] Languages()
+	{
+		string[] files = Directory.GetFiles(dir, "Language_*.json");
+		Array.Sort(files, StringComparer.Ordinal);
+		return Array.ConvertAll(files, f => Language(Path.GetFileNameWithoutExtension(f).Substring("Language_".Length)));
+	}
+
 	public static Language Language(string name)
 	{
 		LanguageData data = Read<LanguageData>("Language_" + name + ".json");
+		foreach (KeyValuePair<string, string> pack in renamed) {
+			int i = Array.IndexOf(data.keys, "{" + pack.Value + "}");
+			if (i < 0) continue;
+			data.keys = data.keys.Append("{" + pack.Key + "}").ToArray();
+			data.values = data.values.Append(data.values[i]).ToArray();
+		}
 		Language language = ScriptableObject.CreateInstance<Language>();
 		language.name = name;
 		language.language = data.language;
@@ -46,7 +62,12 @@ static class Assets
 	{
 		SavedBoardData level = ScriptableObject.CreateInstance<SavedBoardData>();
 		level.name = Path.GetFileName(path);
-		level.data = new FlashXMLLoader(File.ReadAllText(Path.Combine(dir, path + ".xml"))).BoardData;
+		string text = File.ReadAllText(Path.Combine(dir, path + ".xml"));
+		level.data = new FlashXMLLoader(text).BoardData;
+		// The level asset's difficulty rating, which Flash XML lacks: the level element's difficulty attribute (a DifficultyRatingType).
+		string difficulty;
+		if (XMLReader.Read(text).children[0].attributes.TryGetValue("difficulty", out difficulty))
+			level.data.DifficultyRating = Enum.Parse<BoardData.DifficultyRatingType>(difficulty);
 		return level;
 	}
 
@@ -57,6 +78,16 @@ static class Assets
 		names = Array.FindAll(names, n => n != Title);
 		Array.Sort(names, StringComparer.Ordinal);
 		return Array.ConvertAll(names, Pack);
+	}
+
+	/// <summary>Packs given one of the code's own ids at run time (Rename): that id -> the pack file's id, whose name the languages lend it.</summary>
+	static readonly Dictionary<string, string> renamed = new Dictionary<string, string>();
+
+	public static void Rename(LevelSequence pack, string id)
+	{
+		renamed[id] = pack.productIdentifier;
+		Device.AndroidDevice.CatalogueIds[id] = pack.productIdentifier;
+		pack.productIdentifier = id;
 	}
 
 	/// <summary>The title screen's own sequence; its first level is the title board.</summary>

@@ -31,8 +31,8 @@ static class CellObjects
 		return new[] {
 			Pool(Make.Add<CellDisplay>(cellDisplay)),
 			Pool(Holder<LeapingDispensedGroup>("LeapDispenser", CellObjectType.LeapDispenser, leap, displayBones, g => g.soundToPlayWhenComplete = Make.Sound(g.gameObject, "leap complete"))),
-			Pool(Holder<FireWallDispensedGroup>("FireWallDispenser", CellObjectType.FireWallDispenser, fire, displayBones, null)),
-			Pool(Holder<TractorWallDispensedGroup>("TractorWallDispenser", CellObjectType.TractorWallDispenser, tractor, displayBones, null)),
+			Pool(Holder<FireWallDispensedGroup>("FireWallDispenser", CellObjectType.FireWallDispenser, fire, displayBones, SlidingNoise)),
+			Pool(Holder<TractorWallDispensedGroup>("TractorWallDispenser", CellObjectType.TractorWallDispenser, tractor, displayBones, SlidingNoise)),
 			Pool(leap), Pool(fire), Pool(tractor),
 			Pool(Make.Add<DirectionalBlock>(arrow)),
 			Pool(Make.Add<PortalBlock>(portal, p => p.sprite = portalSprite)),
@@ -43,6 +43,14 @@ static class CellObjects
 				s.soundToPlayOnGrowth = Make.Sound(soil, "shrub growth");
 			})),
 		};
+	}
+
+	/// <summary>The looping sound of a sliding wall (GroupSlidingNoise beside the group).</summary>
+	static void SlidingNoise(DispensedGroup group)
+	{
+		PlayLoopingSound sound = Make.Child<PlayLoopingSound>(group.gameObject, "Sound sliding");
+		sound.GetComponent<AudioSource>().clip = new AudioClip { name = "wall sliding" };
+		Make.Add<GroupSlidingNoise>(group.gameObject, n => n.slidingSound = sound);
 	}
 
 	static ObjectCache.PooledItem Pool(CellObject template)

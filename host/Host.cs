@@ -22,8 +22,9 @@ public class Host
 		Engine.OnOpenURL = url => records.Add("link opened: " + url);
 		Engine.OnQuit = () => { records.Add("quit"); HasQuit = true; };
 		Engine.SceneBuilder = Scenes.Build;
+		Services.Device();
 		Scenes.Build(0);
-		GameServer.NewsServer.Start(new Uri(GameConfiguration.GetNewsfeedUrl()).Port);
+		Services.StartServer();
 		Engine.RunUntil(() => GameObject.Find("Preloader") == null, 60 * FramesPerSecond);
 		Settle();
 		return Screen();
@@ -54,6 +55,18 @@ public class Host
 				if (target == null) return "nothing active named " + string.Join(" ", args);
 				if (!UICamera.Click(target)) return target.name + " does not take touches now";
 				return null;
+			case "drag":
+				float pixels;
+				if (args.Length < 2 || !float.TryParse(args[args.Length - 1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out pixels)) return "drag NAME PIXELS";
+				GameObject dragged = Clickable(string.Join(" ", args.Take(args.Length - 1)));
+				if (dragged == null) return "nothing active named " + string.Join(" ", args.Take(args.Length - 1));
+				if (!UICamera.Press(dragged, true)) return dragged.name + " does not take touches now";
+				for (int i = 0; i < 6; i++) {
+					UICamera.Drag(dragged, new Vector2(pixels / 6, 0));
+					Engine.RunFrame();
+				}
+				UICamera.Press(dragged, false);
+				return null;
 			case "swipe":
 				CellDirection direction;
 				if (args.Length != 3 || !Enum.TryParse(args[2], true, out direction) || direction == CellDirection.Invalid) return "swipe ROW COL up|down|left|right";
@@ -72,13 +85,18 @@ public class Host
 				if (args.Length != 1 || !float.TryParse(args[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) return "wait SECONDS";
 				Engine.RunFrames((int)Math.Ceiling(seconds * FramesPerSecond));
 				return null;
+			case "pause":
+				Engine.Pause(true);
+				Engine.RunFrame();
+				Engine.Pause(false);
+				return null;
 			case "show":
 				return null;
 			case "quit":
 				Application.Quit();
 				return null;
 		}
-		return "unknown command " + verb + " (click, swipe, touch, key escape, answer, wait, show, quit)";
+		return "unknown command " + verb + " (click, drag, swipe, touch, key escape, answer, wait, pause, show, quit)";
 	}
 
 	/// <summary>The active object of that name, or else the object holding an active label with that text.</summary>
@@ -104,10 +122,12 @@ public class Host
 		Camera cam = GameBuilder.Instance.GameCam;
 		Vector3 from = cam.WorldToScreenPoint(board.GetCellPosition(row, col));
 		Vector3 to = direction == CellDirection.Invalid ? from : from + DirectionUtils.GetDeltaInDirection(direction, board.cellWidth);
+		Dispenser dispenser = ((Cell)board.GetCell(row, col)).GetCellObject<Dispenser>();
 		const int steps = 6;
 		for (int i = 0; i <= steps; i++) {
 			Input.SetMouse(Vector3.Lerp(from, to, i / (float)steps), true);
 			Engine.RunFrame();
+			if (i == 0 && dispenser != null && dispenser.IsStacked()) records.Add("pieces stacked on " + row + " " + col);
 		}
 		Input.SetMouse(to, false);
 		Engine.RunFrame();
@@ -135,7 +155,7 @@ public class Host
 		s.AppendLine("screen: " + MenuManager.CurrentScreen);
 		foreach (UILabel label in Object.FindObjectsOfType<UILabel>())
 			if (label.enabled && label.gameObject.activeInHierarchy && label.text.Length > 0 && label.alpha > 0 && Shown(label))
-				s.AppendLine("  label " + label.name + ": " + label.text.Replace("\n", " / "));
+				s.AppendLine("  label " + label.name + ": " + label.text.Replace("\n", " / ") + (label.multiLineRTL ? " (right-to-left)" : ""));
 		List<string> buttons = new List<string>();
 		foreach (Collider c in Object.FindObjectsOfType<Collider>())
 			if (c.enabled && c.gameObject.activeInHierarchy && Shown(c) && c.GetComponents<MonoBehaviour>().Any(m => Receives(m, "OnClick"))) {
@@ -146,7 +166,9 @@ public class Host
 		Dialog dialog = AndroidDevice.OpenDialog;
 		if (dialog != null)
 			s.AppendLine("  dialog: " + dialog.Title + " | " + dialog.Message + " | " + string.Join("  ", dialog.Buttons.Select((b, i) => "[" + i + "] " + b)));
+		MenuText.Append(s);
 		BoardText.Append(s);
+		Services.Append(s);
 		New(s, records);
 		New(s, AndroidDevice.Record, "device: ");
 		New(s, GameMetrics.SentEvents, "analytics: ");
@@ -154,11 +176,20 @@ public class Host
 		return s.ToString();
 	}
 
-	/// <summary>The menus are drawn only while the menu camera is on (MenuManager turns it off during play).</summary>
-	static bool Shown(Component c)
+	/// <summary>The menus are drawn only while the menu camera is on (MenuManager turns it off during play); a panel with a
+	/// clip area shows only what lies inside it.</summary>
+	internal static bool Shown(Component c)
 	{
 		Transform camera = c.transform.root.Find("Menu Camera");
-		return camera == null || camera.gameObject.activeSelf;
+		if (camera != null && !camera.gameObject.activeSelf) return false;
+		for (Transform t = c.transform.parent; t != null; t = t.parent) {
+			UIPanel panel = t.GetComponent<UIPanel>();
+			if (panel == null || panel.clipRange.width <= 0) continue;
+			Vector3 p = t.InverseTransformPoint(c.transform.position);
+			Rect clip = panel.clipRange;
+			if (p.x < clip.x || p.x > clip.x + clip.width || p.y < clip.y || p.y > clip.y + clip.height) return false;
+		}
+		return true;
 	}
 
 	/// <summary>Whether the script has a method for that message (NGUI sends OnClick to clickable objects).</summary>

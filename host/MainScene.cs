@@ -24,6 +24,10 @@ static partial class Scenes
 		GameObject gameCamera = Make.Child(game, "Game Camera", 0, 0, -400);
 		Make.Add<Camera>(gameCamera, c => c.orthographicSize = Screen.height / 2f);
 		Make.Add<GameMainCamera>(gameCamera);
+		// The level progress text is seen with the game but outlives each build of it (going to the tutorial it shows the
+		// progress of the level built next: LevelProgressText.OnGoToTutorial).
+		UILabel progress = Make.Label(gameCamera, "Level Progress", "", 0, 380);
+		Make.Add<LevelProgressText>(progress.gameObject, p => { p.text = progress; p.menuLevelSequences = menuLevelSequences; });
 		GameObject uiCamera = Make.Child(game, "Game UI Camera");
 		Make.Add<UICamera>(uiCamera);
 		Make.Add<GameBuilder>(game, b => { b.gamePrefab = GamePrefab(); b.uiCamera = Make.Add<Camera>(uiCamera, c => c.orthographicSize = Screen.height / 2f); });
@@ -35,6 +39,7 @@ static partial class Scenes
 
 		GameObject menuRoot = Make.Root("Game Menu Root");
 		GameObject menuCamera = Make.Child(menuRoot, "Menu Camera");
+		menuCamera.tag = "MainCamera";
 		Make.Add<Camera>(menuCamera, c => c.orthographicSize = Screen.height / 2f);
 		UISprite background = Make.Sprite(menuRoot, "Background", "background");
 		Make.Add<MenuManager>(menuRoot, m => {
@@ -53,6 +58,7 @@ static partial class Scenes
 		GameObject rate = Make.Root("RateMyApp");
 		Make.Add<RateMyApp>(rate, r => r.menuLevelSequences = menuLevelSequences);
 		Wake(transitions, game, hint, menuRoot, rate);
+		Services.SolveOnLoad();
 	}
 
 	/// <summary>The game: the board with its controllers, the undo control and the game's interface.</summary>
@@ -116,9 +122,9 @@ static partial class Scenes
 		GameObject ui = Make.Child(game, "Interface");
 		Make.Button(ui, "Menu", null, -250, 420, typeof(GoBackToMenu), typeof(MenuSoundsButton));
 		Make.Button(ui, "Puzzle Link", null, 250, 420, typeof(OpenPuzzleLinkButton), typeof(MenuSoundsButton));
-		Screens.MuteButton(ui, 250, -420);
-		UILabel progress = Make.Label(ui, "Level Progress", "", 0, 380);
-		Make.Add<LevelProgressText>(ui, p => { p.text = progress; p.menuLevelSequences = menuLevelSequences; });
+		// The game's own mute button takes touches only in play (on the title, the title's own does).
+		MuteButton mute = Screens.MuteButton(ui, 250, -420);
+		Make.Add<EnableMuteButtonOnScreenChange>(mute.gameObject, e => { e.muteButtonCollider = mute.collider; e.screensToEnableOn = new[] { MenuManager.Screens.Game }; });
 		GameObject restart = Make.Button(ui, "Restart", null, 0, -420);
 		Transform thumb = Make.Sprite(restart, "Thumb", "restart thumb").transform;
 		UILabel slideLabel = Make.Label(restart, "Slide Label", "");

@@ -29,22 +29,36 @@ static partial class Scenes
 	{
 		Resources.Register("GameSettings", Assets.Settings());
 		packs = Assets.Packs();
+		// The code knows its welcome packs by its own ids (the tutorial pack, and the prompts of LevelProgressMonitor):
+		// the first two packs take them at run time.
+		Assets.Rename(packs[0], LevelSequence.WELCOME_PACK);
+		Assets.Rename(packs[1], LevelSequence.WELCOME_PACK_B);
+		Store.Rename(packs);
 		colors = Make.Add<LevelSequenceColors>(Make.Prefab("LevelSequenceColors"));
 
 		GameObject config = Make.Root("GameConfiguration");
 		Make.Add<GameConfiguration>(config);
 		GameObject localisation = Make.Root("Localisation");
 		Make.Add<Localisation>(localisation, l => {
-			l.languages = new[] { Assets.Language("English") };
+			l.languages = Assets.Languages();
 			l.defaultLanguage = SystemLanguage.English;
-			l.enabledLanguages = new[] { SystemLanguage.English };
+			l.enabledLanguages = Array.ConvertAll(l.languages, language => language.language);
 		});
+		GameObject fonts = Services.Fonts();
 		GameObject launch = Make.Root("GameLaunchSettings");
 		Make.Add<GameLaunchSettings>(launch);
 		GameObject preloader = Make.Root("Preloader");
 		UISprite bar = Make.Sprite(preloader, "Loading Bar", "LoadingBar");
-		Make.Add<Preloader>(preloader, p => { p.loadingBar = bar; p.loadingBarMaxScale = 400; });
-		Wake(config, localisation, launch, preloader);
+		// The logo fades in once on launch: its clip drives the sprite's alpha through ScriptPropertyAnimation.
+		UISprite logo = Make.Sprite(preloader, "Logo", "logo");
+		logo.alpha = 0;
+		Animation fadeIn = Make.Add<Animation>(logo.gameObject, a => a.clip = new AnimationClip { name = "Logo Fade In" });
+		Make.Add<ScriptPropertyAnimation>(logo.gameObject, a => {
+			a.animationName = "Logo Fade In";
+			a.AddPropertyAnimation(typeof(UISprite), new AnimationCurve { keys = new[] { new Keyframe(0, 0), new Keyframe(1, 1) } }, "mColor.a", "");
+		});
+		Make.Add<Preloader>(preloader, p => { p.loadingBar = bar; p.loadingBarMaxScale = 400; p.playOnceOnLaunch = fadeIn; });
+		Wake(config, localisation, fonts, launch, preloader);
 	}
 
 	/// <summary>Scene 1: the managers that live for the whole run.</summary>
@@ -55,9 +69,10 @@ static partial class Scenes
 
 		GameObject store = Make.Prefab("GooglePlayStore");
 		Make.Add<AndroidBilling>(store);
-		Make.Add<GooglePlayStore>(store, s => s.productIdentifiers = Array.ConvertAll(packs, p => p.productIdentifier));
+		Make.Add<GooglePlayStore>(store, s => s.productIdentifiers = Store.Products(packs));
 		Make.Child<StoreKit>(managers, "StoreKit", s => s.googlePlayStorePrefab = store);
 		Make.Child<Events>(managers, "Events");
+		Services.DebugTools(managers);
 
 		GameObject sounds = Make.Child(managers, "MenuSounds");
 		Make.Add<MenuSounds>(sounds, m => {

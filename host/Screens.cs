@@ -20,14 +20,19 @@ static class Screens
 
 	static GameObject Back(GameObject screen)
 	{
-		return Make.Button(screen, "Back", null, -250, 420, typeof(MenuManagerGoBack), typeof(MenuSoundsButton));
+		GameObject back = Make.Button(screen, "Back", null, -250, 420, typeof(MenuManagerGoBack), typeof(MenuSoundsButton));
+		// At the top left corner of any screen, as the menu camera sees it.
+		Make.Add<ScreenAnchor>(back, a => { a.anchor = ScreenAnchor.AnchorPoint.TopLeft; a.offset = new Vector2(70, -60); });
+		return back;
 	}
 
 	public static MuteButton MuteButton(GameObject parent, float x, float y)
 	{
 		GameObject button = Make.Button(parent, "Mute", null, x, y, typeof(MenuSoundsButton));
 		GameObject muted = Make.Sprite(button, "Muted", "sound off").gameObject, unmuted = Make.Sprite(button, "Unmuted", "sound on").gameObject;
-		return Make.Add<MuteButton>(button, m => { m.muted = muted; m.unmuted = unmuted; });
+		MuteButton mute = Make.Add<MuteButton>(button, m => { m.muted = muted; m.unmuted = unmuted; });
+		Feedback.Mute(mute);
+		return mute;
 	}
 
 	public static MenuObject Title(MenuLevelSequences sequences)
@@ -42,6 +47,7 @@ static class Screens
 		Make.Button(screen, "More Games", null, 0, -420, typeof(OpenMoreGamesLinkButton), typeof(MenuSoundsButton));
 		Make.Button(screen, "Facebook", null, 100, -420, typeof(OpenFacebookLinkButton), typeof(MenuSoundsButton));
 		MuteButton(screen, 200, -420);
+		Feedback.Title(screen);
 		return screen.GetComponent<MenuObject>();
 	}
 
@@ -90,7 +96,7 @@ static class Screens
 			s.purchasedOverlayPrefab = Make.Add<UISprite>(Make.Prefab("Purchased Overlay"));
 			s.completionTickPrefab = Make.Add<UISprite>(Make.Prefab("Completion Tick"));
 		});
-		Make.Add<BundleDisplaySystem>(screen);
+		Make.Add<BundleDisplaySystem>(screen, b => b.bundleDisplayButtonPrefabs = new[] { Store.BundleButton() });
 		NewsFeed(screen);
 		return screen.GetComponent<LevelPacksScreen>();
 	}
@@ -127,7 +133,8 @@ static class Screens
 		GameObject screen = NewScreen("LevelSelectScreen", "", true);
 		Back(screen);
 		GameObject grid = Make.Child(screen, "Levels Grid", 0, 300);
-		UIPanel panel = Make.Add<UIPanel>(grid);
+		// The grid's window, in its own space: three rows of buttons at a time.
+		UIPanel panel = Make.Add<UIPanel>(grid, p => p.clipRange = new Rect(-200, -540, 800, 640));
 		UIDraggablePanel drag = Make.Add<UIDraggablePanel>(grid);
 		Make.Add<MakeGridCompatible>(grid, m => { m.parentPanel = panel; m.dragPanel = drag; m.grid = grid.GetComponent<UIGrid>(); });
 
@@ -137,11 +144,13 @@ static class Screens
 		Make.Add<UIDragPanelContents>(button);
 		Make.Add<MenuSoundsButton>(button);
 		UILabel number = Make.Label(button, "Number", "");
-		UISprite background = Make.Sprite(button, "Background", ""), completed = Make.Sprite(button, "Completed", "tick"), sash = Make.Sprite(button, "Sash", "new");
+		UISprite background = Make.Sprite(button, "Background", ""), completed = Make.Sprite(button, "Completed", "tick");
+		CenterChildrenAroundPoint sashContent = Make.Child<CenterChildrenAroundPoint>(button, "Sash Content", c => c.centerPoint = new Vector2(0, 60));
+		UISprite sash = Make.Sprite(sashContent.gameObject, "Sash", "new");
 		UISprite outline = Make.Sprite(button, "Outline", "outline"), difficulty = Make.Sprite(button, "Difficulty", "");
 		UITexture icon = Make.Child<UITexture>(button, "Icon");
 		LevelSelectButton levelButton = Make.Add<LevelSelectButton>(button, b => {
-			b.background = background; b.icon = icon; b.completedIndicator = completed; b.sash = sash;
+			b.background = background; b.icon = icon; b.completedIndicator = completed; b.sash = sash; b.sashContent = sashContent;
 			b.label = number; b.outline = outline; b.difficulty = difficulty; b.sequenceColors = colors;
 		});
 		outline.enabled = false;
@@ -159,9 +168,8 @@ static class Screens
 	{
 		GameObject screen = NewScreen("HelpScreen", "{Instructions Title}", true);
 		Back(screen);
-		Make.Label(screen, "Brief Idea", Strings.InstructionsBriefIdea, 0, 250);
-		Make.Label(screen, "Objective Title", Strings.InstructionsObjectiveTitle, 0, 100);
-		Make.Label(screen, "Objective Body", Strings.InstructionsObjectiveBody, 0, 0);
+		Feedback.Help(screen, Make.Label(screen, "Brief Idea", Strings.InstructionsBriefIdea, 0, 250),
+			Make.Label(screen, "Objective Title", Strings.InstructionsObjectiveTitle, 0, 100), Make.Label(screen, "Objective Body", Strings.InstructionsObjectiveBody, 0, 0));
 		return screen.GetComponent<MenuObject>();
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Android device side: the Java activity (GameSettingsAndroid.activityName) with its billing, dialogs, links, share and activity indicator.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -27,8 +28,11 @@ namespace Device
 
 		// Billing: purchases answer unpaid unless a test sets this; products bought while paid are owned from then on.
 		internal static bool AnswerPurchasesPaid;
-		static readonly HashSet<string> owned = new HashSet<string>();
-		static string billingObject, listMethod;
+		// What the account holds (a test may add a purchase made elsewhere) and what was refunded: the product list reports both.
+		internal static readonly HashSet<string> owned = new HashSet<string>(), refunded = new HashSet<string>();
+		/// <summary>The host's run-time mapping: a product id the game asks about -> its (neutral) id in catalogue.json.</summary>
+		public static readonly Dictionary<string, string> CatalogueIds = new Dictionary<string, string>();
+		static string billingObject, listMethod, failMethod;
 		static List<Dictionary<string, string>> catalogue;
 
 		public static object CallStatic(string className, string method, object[] args)
@@ -39,6 +43,7 @@ namespace Device
 				case "InitInAppPurchases/5":
 					billingObject = (string)args[2];
 					listMethod = (string)args[3];
+					failMethod = (string)args[4];
 					ListProducts((string[])args[0]);
 					return null;
 				case "RedownloadProductList/2":
@@ -78,9 +83,10 @@ namespace Device
 			dialogs.Clear();
 			Record.Clear();
 			owned.Clear();
+			refunded.Clear();
 			IndicatorShown = false;
 			AnswerPurchasesPaid = false;
-			billingObject = listMethod = null;
+			billingObject = listMethod = failMethod = null;
 		}
 
 		// args: title, message, then buttonCount button texts; methods pair with those buttons (null: no callback).
@@ -107,7 +113,8 @@ namespace Device
 			GameObject.Find(objectName)?.SendMessage(method, arg);
 		}
 
-		static List<Dictionary<string, string>> Catalogue
+		// catalogue.json: a test may take a product off (and put it back), as the store stops listing it.
+		internal static List<Dictionary<string, string>> Catalogue
 		{
 			get
 			{
@@ -118,26 +125,60 @@ namespace Device
 			}
 		}
 
+		// The catalogue's entry for a product the game asks about, under the game's id; null if not listed.
+		static Dictionary<string, string> Product(string sku)
+		{
+			string id;
+			if (!CatalogueIds.TryGetValue(sku, out id)) id = sku;
+			Dictionary<string, string> p = Catalogue.FirstOrDefault(e => e["productId"] == id);
+			return p == null ? null : new Dictionary<string, string>(p) { ["productId"] = sku };
+		}
+
 		static void ListProducts(string[] skus)
 		{
+			// Google Play cannot be reached without a network: 2, service unavailable.
+			if (Application.internetReachability == NetworkReachability.NotReachable)
+			{
+				Send(billingObject, failMethod, "2");
+				return;
+			}
 			var answer = new Dictionary<string, object>
 			{
 				["purchased"] = owned.ToArray(),
-				["cancelled"] = new string[0],
-				["skuDetails"] = Catalogue.Where(p => skus.Contains(p["productId"])).ToArray()
+				["cancelled"] = refunded.ToArray(),
+				["skuDetails"] = skus.Select(Product).Where(p => p != null).ToArray()
 			};
 			Send(billingObject, listMethod, JsonSerializer.Serialize(answer));
 		}
 
 		static void Purchase(string sku, string successMethod, string failureMethod)
 		{
-			if (AnswerPurchasesPaid && Catalogue.Any(p => p["productId"] == sku))
+			string method, json;
+			if (AnswerPurchasesPaid && Product(sku) != null)
 			{
 				owned.Add(sku);
-				Send(billingObject, successMethod, JsonSerializer.Serialize(new Dictionary<string, string> { ["productId"] = sku }));
+				method = successMethod;
+				json = JsonSerializer.Serialize(new Dictionary<string, string> { ["productId"] = sku });
 			}
 			else // 1: the user cancelled
-				Send(billingObject, failureMethod, JsonSerializer.Serialize(new Dictionary<string, object> { ["productId"] = sku, ["responseCode"] = 1 }));
+			{
+				method = failureMethod;
+				json = JsonSerializer.Serialize(new Dictionary<string, object> { ["productId"] = sku, ["responseCode"] = 1 });
+			}
+			new GameObject("Google Play Purchase").AddComponent<PurchaseScreen>().Answer = () => Send(billingObject, method, json);
+		}
+	}
+
+	// Google Play's purchase screen over the game: it answers a second after it opens.
+	class PurchaseScreen : MonoBehaviour
+	{
+		internal Action Answer;
+
+		IEnumerator Start()
+		{
+			yield return new WaitForSeconds(1f);
+			Answer();
+			Destroy(gameObject);
 		}
 	}
 }

@@ -12,6 +12,8 @@ namespace GameServer
 	{
 		/// <summary>"METHOD path body" of each request received (the server thread adds under lock(Requests)).</summary>
 		public static readonly List<string> Requests = new List<string>();
+		/// <summary>The bundles the reply puts on sale, set by the host from the game's own product ids (never written in a file).</summary>
+		public static string[] SalesBundles = new string[0];
 		static HttpListener listener;
 
 		public static void Start(int port)
@@ -54,8 +56,9 @@ namespace GameServer
 			if (!File.Exists(file)) c.Response.StatusCode = 404;
 			else if (file.EndsWith(".json"))
 			{
-				// The image URL in the JSON names this server as the client reached it.
-				reply = Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{{host}}", c.Request.Url.Authority));
+				// The image URL in the JSON names this server as the client reached it; the sales list is filled in.
+				string sales = string.Join(", ", Array.ConvertAll(SalesBundles, b => "\"" + b + "\""));
+				reply = Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{{host}}", c.Request.Url.Authority).Replace("\"{{salesBundles}}\"", sales));
 				c.Response.ContentType = "application/json";
 			}
 			else

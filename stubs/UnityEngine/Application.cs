@@ -22,7 +22,11 @@ namespace UnityEngine
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		// The device's network: GAME_INTERNET=off takes it away (read at each call, so a run or a test may switch it).
+		public static NetworkReachability internetReachability
+		{
+			get { return Environment.GetEnvironmentVariable("GAME_INTERNET") == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
+		}
 		public static SystemLanguage systemLanguage
 		{
 			get
@@ -52,7 +56,7 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
+		public static bool isDebugBuild { get { return Engine.DevelopmentBuild; } }
 		public static void Log(object message) { Write(message, LogType.Log); }
 		public static void LogWarning(object message) { Write(message, LogType.Warning); }
 		public static void LogError(object message) { Write(message, LogType.Error); }

@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine's immediate-mode GUI (GUI, GUILayout, GUIContent, Event): it draws nothing.
+// Stand-in for the Unity engine's immediate-mode GUI (GUI, GUILayout, GUIContent, Event): it draws nothing, but keeps the texts of the last frame's labels.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public enum EventType { Repaint = 7 }
@@ -35,13 +37,24 @@ namespace UnityEngine
 		public static GUISkin skin { get; } = new GUISkin();
 		public static Color color { get; set; } = Color.white;
 		public static Color contentColor { get; set; } = Color.white;
-		public static void Label(Rect position, string text) { }
+		public static void Label(Rect position, string text) { Draw(text); }
 		public static void DrawTexture(Rect position, Texture image) { }
+
+		static readonly List<string> drawn = new List<string>();
+		static int drawnFrame = -1;
+		// Host: the label texts drawn by OnGUI in the last frame run.
+		public static IReadOnlyList<string> LastFrameLabels { get { return drawnFrame == Time.frameCount - 1 ? drawn : new List<string>(); } }
+		internal static void Forget() { drawn.Clear(); drawnFrame = -1; }
+		internal static void Draw(string text)
+		{
+			if (drawnFrame != Time.frameCount) { drawn.Clear(); drawnFrame = Time.frameCount; }
+			drawn.Add(text);
+		}
 	}
 
 	public static class GUILayout
 	{
-		public static void Label(string text) { }
+		public static void Label(string text) { GUI.Draw(text); }
 		public static bool Button(string text) { return false; }
 	}
 }

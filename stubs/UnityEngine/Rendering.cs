@@ -58,6 +58,7 @@ namespace UnityEngine
 			pixels = new Color[width * height];
 		}
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
+		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
 		public void Apply() { }
 		// Loads image bytes: keeps a blank placeholder of the same size where the header gives it (PNG), else 2x2.
 		internal bool LoadImage(byte[] data)

@@ -20,6 +20,8 @@ namespace UnityEngine
 		public static Action<int> SceneBuilder;
 		public static Action<string> OnOpenURL;
 		public static Action OnQuit;
+		// Host: a development build of the player (Debug.isDebugBuild); a release build by default.
+		public static bool DevelopmentBuild;
 		// What played ("sound NAME", "animation NAME", "particles NAME"), for the host to print.
 		public static readonly List<string> Played = new List<string>();
 
@@ -81,7 +83,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject g in allObjects.ToArray()) if (g.transform.parent == null) DestroyNow(g);
 			allObjects.Clear(); destroyQueue.Clear(); pendingLoads.Clear();
-			Resources.registry.Clear(); Played.Clear();
+			Resources.registry.Clear(); Played.Clear(); GUI.Forget();
 			Time.time = Time.realtimeSinceStartup = 0; Time.real = Time.scaled = 0; Time.frameCount = 0; Time.timeScale = 1; Time.deltaTime = Time.step;
 			Input.Clear();
 		}

@@ -1,0 +1,172 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The start (issue 4): the game boots to the title screen, whose live board takes the player's swipes; then the
+/// board's rules on the live board, with levels made in code loaded as the game loads levels.
+/// </summary>
+public class StartTests
+{
+	const string Start = "    1 ....4\n    0 4....\n";
+
+	[Fact]
+	public void BootsToTheTitleScreenWithItsLiveBoard()
+	{
+		using (var t = new TestHost()) {
+			Assert.Contains("screen: Title", t.Screen);
+			Assert.Contains("label Title: START", t.Screen);
+			Assert.Contains(Start, Lf(t.Screen));
+		}
+	}
+
+	[Fact]
+	public void TouchStacksThePiecesAndASwipeFillsTheCells()
+	{
+		using (var t = new TestHost()) {
+			t.Run("touch 0 0");
+			Assert.Contains("pieces stacked on 0 0", t.Screen);
+			Assert.Contains(Start, Lf(t.Screen));
+
+			t.Run("swipe 0 0 right");
+			Assert.Contains("    1 ....4\n    0 *oooo\n", Lf(t.Screen));
+			Assert.Contains("sound LeapDispensed land", t.Screen);
+		}
+	}
+
+	/// <summary>A swipe whose pieces leave the board gives the negative feedback along its path and changes nothing;
+	/// one that leaves the board at once puts the pieces back.</summary>
+	[Fact]
+	public void FailedSwipeGivesNegativeFeedbackAndChangesNothing()
+	{
+		using (var t = new TestHost()) {
+			t.Run("swipe 0 0 right");
+			string before = Lf(t.Screen);
+			MarkCellAsUsed marker = ((Cell)Board.board.GetCell(0, 4)).GetCellObject<CellDisplay>().GetComponent<MarkCellAsUsed>();
+			Watch watch = new GameObject("Watch").AddComponent<Watch>();
+			watch.marker = marker;
+
+			t.Run("swipe 1 4 down");
+			Assert.Contains("sound negative swipe", t.Screen);
+			Assert.True(watch.sawNegative);
+			Assert.Contains("    1 ....4\n    0 *oooo\n", Lf(t.Screen));
+
+			t.Run("swipe 1 4 right");
+			Assert.DoesNotContain("negative", t.Screen);
+			Assert.Contains("sound LeapDispenser release", t.Screen);
+			Assert.Contains("    1 ....4\n    0 *oooo\n", Lf(t.Screen));
+			Assert.Equal(Dispenser.State.FULL, ((Cell)Board.board.GetCell(1, 4)).GetCellObject<Dispenser>().state);
+		}
+	}
+
+	class Watch : MonoBehaviour
+	{
+		public MarkCellAsUsed marker;
+		public bool sawNegative;
+		void Update() { sawNegative |= marker.negativeMarker.color.a > 0; }
+	}
+
+	/// <summary>Touching the undo symbol on the last dispenser used, or the back key, takes a move back.</summary>
+	[Fact]
+	public void UndoAreaAndBackKeyTakeAMoveBack()
+	{
+		using (var t = new TestHost()) {
+			t.Run("swipe 0 0 right", "touch 0 0");
+			Assert.Contains("sound undo", t.Screen);
+			Assert.Contains(Start, Lf(t.Screen));
+
+			t.Run("swipe 0 0 right", "key escape");
+			Assert.Contains("sound undo", t.Screen);
+			Assert.Contains(Start, Lf(t.Screen));
+		}
+	}
+
+	/// <summary>The slider restarts only when slid to its end; let go early it slides back.</summary>
+	[Fact]
+	public void SlideToRestartReturnsTheLevelToItsStart()
+	{
+		using (var t = new TestHost()) {
+			t.Run("swipe 0 0 right", "drag Restart 100");
+			Assert.Contains("    0 *oooo\n", Lf(t.Screen));
+			Assert.Equal(0, RestartController.Instance.thumb.localPosition.x);
+
+			t.Run("drag Restart 200");
+			Assert.Contains("sound restart", t.Screen);
+			Assert.Contains(Start, Lf(t.Screen));
+			t.Run("swipe 0 0 right");
+			Assert.Contains("    0 *oooo\n", Lf(t.Screen));
+		}
+	}
+
+	[Fact]
+	public void CompletingTheTitleBoardGoesToTheLevelPacks()
+	{
+		using (var t = new TestHost()) {
+			t.Run("swipe 0 0 right", "swipe 1 4 left");
+			Assert.Contains("sound level complete", t.Screen);
+			Assert.Contains("screen: LevelPacks", t.Screen);
+		}
+	}
+
+	/// <summary>A fire wall slides over a landed piece to the first free cell; a tractor wall crushes the piece it
+	/// passes.</summary>
+	[Fact]
+	public void FireAndTractorWallsOnTheLiveBoard()
+	{
+		using (var t = new TestHost()) {
+			Load(t, ".1..", "F...", ".1..", "T..1");
+			t.Run("swipe 3 1 down", "swipe 2 0 right", "swipe 1 1 down", "swipe 0 0 right");
+			Assert.Contains("    3 .*..\n    2 *of.\n    1 .*..\n    0 *xt1\n", Lf(t.Screen));
+		}
+	}
+
+	[Fact]
+	public void APieceGoesThroughAPortalToItsPair()
+	{
+		using (var t = new TestHost()) {
+			Load(t, "1P#P.", "1....");
+			t.Run("swipe 1 0 right");
+			Assert.Contains("    1 *P#Po\n", Lf(t.Screen));
+		}
+	}
+
+	[Fact]
+	public void AnArrowTurnsThePiecesIntoADeepCell()
+	{
+		using (var t = new TestHost()) {
+			Load(t, "#:", "2^", "1.");
+			Assert.Contains("    2 #:\n", Lf(t.Screen));
+			t.Run("swipe 1 0 right");
+			Assert.Contains("    2 #O\n    1 *^\n", Lf(t.Screen));
+		}
+	}
+
+	static string Lf(string s) { return s.Replace("\r\n", "\n"); }
+
+	/// <summary>Loads a level made in code into the running game as the game loads a level of a sequence.
+	/// Rows from the top: '.' empty, ':' two deep, '#' no cell, a digit a leap dispenser of that many pieces,
+	/// 'F' fire wall, 'T' tractor wall, '^' arrow up, 'P' portal of pair 1.</summary>
+	static void Load(TestHost t, params string[] lines)
+	{
+		BoardData data = new BoardData();
+		data.Init(lines.Length, lines[0].Length, BoardData.INFINITE, BoardData.INFINITE, null);
+		for (int row = 0; row < lines.Length; row++) {
+			for (int col = 0; col < lines[0].Length; col++) {
+				char c = lines[lines.Length - 1 - row][col];
+				CellData cell = data.GetCellData(row, col);
+				cell.Useable = c != '#';
+				cell.Depth = c == ':' ? 2 : 1;
+				if (char.IsDigit(c)) cell.AddCellObjectData(new CellObjectData(CellObjectType.LeapDispenser) { Height = c - '0' });
+				if (c == 'F') cell.AddCellObjectData(new CellObjectData(CellObjectType.FireWallDispenser) { Height = 1 });
+				if (c == 'T') cell.AddCellObjectData(new CellObjectData(CellObjectType.TractorWallDispenser) { Height = 1 });
+				if (c == '^') cell.AddCellObjectData(new CellObjectData(CellObjectType.DirectionalBlock) { PushDirection = CellDirection.Up });
+				if (c == 'P') cell.AddCellObjectData(new CellObjectData(CellObjectType.PortalBlock) { Height = 1 });
+			}
+		}
+		SavedBoardData level = ScriptableObject.CreateInstance<SavedBoardData>();
+		level.data = data;
+		LevelSequence sequence = Engine.Prefab("Level made in code").AddComponent<LevelSequence>();
+		sequence.boardData = new[] { level };
+		LevelSequenceController.LoadLevelInSequence(sequence, 0);
+		t.Run("wait 1");
+	}
+}
