@@ -48,6 +48,8 @@ public class Host
 	string Run(string verb, string[] args)
 	{
 		int n;
+		// A native dialog is modal on the device: the game gets no touches or keys until it is answered.
+		if (AndroidDevice.OpenDialog != null && "click drag swipe touch key".Split(' ').Contains(verb)) return "the dialog is open: answer it first";
 		switch (verb) {
 			case "click":
 				if (args.Length == 0) return "click NAME";
