@@ -27,9 +27,9 @@ public class LevelTransition : MonoBehaviour
 	
 	private IEnumerator Run(LevelSequence sequence, int index)
 	{
-		yield return StartCoroutine(Fade(0, 1, fadeOutTime));
+		yield return StartCoroutine(Fade(overlay, 0, 1, fadeOutTime));
 		LevelSequenceController.LoadLevelInSequence(sequence, index);
-		yield return StartCoroutine(Fade(1, 0, fadeInTime));
+		yield return StartCoroutine(Fade(overlay, 1, 0, fadeInTime));
 		
 		IsRunning = false;
 		if (levelTransitionComplete != null) {
@@ -38,7 +38,8 @@ public class LevelTransition : MonoBehaviour
 		Destroy(gameObject);
 	}
 	
-	private IEnumerator Fade(float from, float to, float duration)
+	/// <summary>Fades the overlay's alpha from one value to another (the menu transition fades the same way).</summary>
+	public static IEnumerator Fade(UIWidget overlay, float from, float to, float duration)
 	{
 		float t = 0;
 		while (t < duration) {

@@ -34,7 +34,7 @@ public class MenuTransition : MonoBehaviour
 	{
 		loadingDisplay.SetActive(false);
 		levelLabel.text = string.Format(Strings.LevelProgressDisplayName, sequence.Name, (levelIndex + 1).ToString());
-		yield return StartCoroutine(Fade(0, 1, fadeInTime));
+		yield return StartCoroutine(LevelTransition.Fade(overlay, 0, 1, fadeInTime));
 		coveredSince = Time.time;
 	}
 	
@@ -57,17 +57,6 @@ public class MenuTransition : MonoBehaviour
 		}
 		loadingDisplay.SetActive(false);
 		levelLabel.text = string.Empty;
-		yield return StartCoroutine(Fade(1, 0, fadeOutTime));
-	}
-	
-	private IEnumerator Fade(float from, float to, float duration)
-	{
-		float t = 0;
-		while (t < duration) {
-			t += Time.deltaTime;
-			overlay.alpha = Mathf.Lerp(from, to, t / duration);
-			yield return null;
-		}
-		overlay.alpha = to;
+		yield return StartCoroutine(LevelTransition.Fade(overlay, 1, 0, fadeOutTime));
 	}
 }

@@ -113,6 +113,11 @@ public class LevelModelSolverTests
 	// pieces, 'F' fire wall, 'T' tractor wall, 'o' a landed leap piece, '^' arrow up, 'P' portal of pair 1.
 	static SolveableBoard Board(params string[] lines)
 	{
+		return new SolveableBoard(Data(lines));
+	}
+
+	internal static BoardData Data(params string[] lines)
+	{
 		BoardData data = new BoardData();
 		data.Init(lines.Length, lines[0].Length, BoardData.INFINITE, BoardData.INFINITE, null);
 		for (int row = 0; row < lines.Length; row++) {
@@ -138,7 +143,7 @@ public class LevelModelSolverTests
 				}
 			}
 		}
-		return new SolveableBoard(data);
+		return data;
 	}
 
 	static SolveableCellObject Dispenser(SolveableBoard board, int row, int col)

@@ -143,25 +143,10 @@ public class StartTests
 	static string Lf(string s) { return s.Replace("\r\n", "\n"); }
 
 	/// <summary>Loads a level made in code into the running game as the game loads a level of a sequence.
-	/// Rows from the top: '.' empty, ':' two deep, '#' no cell, a digit a leap dispenser of that many pieces,
-	/// 'F' fire wall, 'T' tractor wall, '^' arrow up, 'P' portal of pair 1.</summary>
+	/// The rows as LevelModelSolverTests.Data reads them.</summary>
 	static void Load(TestHost t, params string[] lines)
 	{
-		BoardData data = new BoardData();
-		data.Init(lines.Length, lines[0].Length, BoardData.INFINITE, BoardData.INFINITE, null);
-		for (int row = 0; row < lines.Length; row++) {
-			for (int col = 0; col < lines[0].Length; col++) {
-				char c = lines[lines.Length - 1 - row][col];
-				CellData cell = data.GetCellData(row, col);
-				cell.Useable = c != '#';
-				cell.Depth = c == ':' ? 2 : 1;
-				if (char.IsDigit(c)) cell.AddCellObjectData(new CellObjectData(CellObjectType.LeapDispenser) { Height = c - '0' });
-				if (c == 'F') cell.AddCellObjectData(new CellObjectData(CellObjectType.FireWallDispenser) { Height = 1 });
-				if (c == 'T') cell.AddCellObjectData(new CellObjectData(CellObjectType.TractorWallDispenser) { Height = 1 });
-				if (c == '^') cell.AddCellObjectData(new CellObjectData(CellObjectType.DirectionalBlock) { PushDirection = CellDirection.Up });
-				if (c == 'P') cell.AddCellObjectData(new CellObjectData(CellObjectType.PortalBlock) { Height = 1 });
-			}
-		}
+		BoardData data = LevelModelSolverTests.Data(lines);
 		SavedBoardData level = ScriptableObject.CreateInstance<SavedBoardData>();
 		level.data = data;
 		LevelSequence sequence = Engine.Prefab("Level made in code").AddComponent<LevelSequence>();
