@@ -68,11 +68,14 @@ static class CellObjects
 		return particles;
 	}
 
-	/// <summary>A dispensed piece: its animation rig in a container child ("Anim"), z snapping and its sounds.</summary>
+	/// <summary>A dispensed piece: its animation rig in a container child ("Anim", which shows the piece's crush as it comes and
+	/// goes: DisableWhenDispensedCrushed), z snapping and its sounds.</summary>
 	static T Piece<T>(string name) where T : Dispensed
 	{
 		GameObject go = Make.Prefab(name);
-		Make.Child<BoneAnimation>(Make.Child(go, "Anim"), "Bones");
+		GameObject anim = Make.Child(go, "Anim");
+		Make.Child<BoneAnimation>(anim, "Bones");
+		Make.Add<DisableWhenDispensedCrushed>(anim);
 		Make.Add<SnapToZ>(go);
 		return Make.Add<T>(go, d => {
 			d.soundToPlayOnLand = Make.Sound(go, name + " land");

@@ -1,25 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// The arrow of a directional block: once started, its texture scrolls along the arrow.
+/// The arrow of a directional block: its texture scrolls along the arrow (ScrollTexture).
+/// StartScrolling sets it scrolling again if it has been switched off.
 /// </summary>
-public class ArrowScroll : MonoBehaviour
+public class ArrowScroll : ScrollTexture
 {
-	public float scrollSpeed = 0.5f;
-	
-	private bool scrolling;
-	private float offset;
-	
 	public void StartScrolling()
 	{
-		scrolling = true;
-	}
-	
-	protected void Update()
-	{
-		if (scrolling) {
-			offset += Time.deltaTime * scrollSpeed;
-			renderer.material.SetTextureOffset("_MainTex", new Vector2(0, offset));
-		}
+		enabled = true;
 	}
 }

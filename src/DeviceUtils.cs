@@ -14,6 +14,8 @@ public class DeviceUtils
 	}
 	
 	private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+	private static double clock;
+	private static float clockReadAt;
 	
 	public static bool IsAndroid {
 		get { return Application.platform == RuntimePlatform.Android; }
@@ -29,10 +31,15 @@ public class DeviceUtils
 	}
 	
 	/// <summary>
-	/// Wall-clock seconds (UTC), so stored times stay valid across runs.
+	/// The device's clock: it runs with the player's time (Time.realtimeSinceStartup, which a new start sets back
+	/// to 0) and never falls behind the wall clock (UTC), so stored times stay valid across runs.
 	/// </summary>
 	public static long SecondsSinceEpoch {
-		get { return (long)(DateTime.UtcNow - Epoch).TotalSeconds; }
+		get {
+			clock = Math.Max((DateTime.UtcNow - Epoch).TotalSeconds, clock + Math.Max(0f, Time.realtimeSinceStartup - clockReadAt));
+			clockReadAt = Time.realtimeSinceStartup;
+			return (long)clock;
+		}
 	}
 	
 	public static SystemLanguage GetCurrentLanguage()

@@ -179,8 +179,8 @@ public class Events : MonoBehaviour
             }
         }
 
-        // This uses the 24 hour bound, so Day7 is sent on any launch between one and seven days.
-        if (!PersistantStore.GetBool(day7Key, false) && secondsSinceFirstBoot > HOURS_24)
+        // Day7 follows Day2's window: a launch between three and seven days.
+        if (!PersistantStore.GetBool(day7Key, false) && secondsSinceFirstBoot > HOURS_72)
         {
             if (secondsSinceFirstBoot > ONE_WEEK)
             {

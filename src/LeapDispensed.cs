@@ -118,7 +118,7 @@ public class LeapDispensed : Dispensed
                 StartCoroutine(ShowOnNextFrame());
             }
         }
-        else if (!IsOnHomeCell())
+        if (!IsOnHomeCell())
         {
             if (!hasLockedIn)
             {

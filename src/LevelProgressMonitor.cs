@@ -368,9 +368,9 @@ public class LevelProgressMonitor : MonoBehaviour {
 						float totalTransTime = 0.5f;
 						// The fade-out is staggered by landing order across half a second in
 						// total, last landed first. Example: with 5 landed, each step is 0.1 s and
-						// the piece with landOrder 5 waits 0.2 s plus jitter. Zero landed pieces
-						// makes the step infinite.
-						float transTimeForEach = totalTransTime / numTrackedDispensed;
+						// the piece with landOrder 5 waits 0.2 s plus jitter. With no landed pieces
+						// (all in soil) the step is the whole half second.
+						float transTimeForEach = totalTransTime / Mathf.Max(numTrackedDispensed, 1);
 						float delay = (numTrackedDispensed - dispensed.landOrder + 2) * transTimeForEach + Random.value * sheenWaitRandom;
 						
 						if(dispensed.TransitionOut (delay)) {

@@ -104,9 +104,9 @@ public class LevelProgressText : MonoBehaviour {
 	}
 	
 	IEnumerator HideProgressCoroutine() {
-		// Starts part way along the fade in proportion to the current alpha. Example: alpha 0.4
-		// with quickFadeOutTime 0.5 gives t = 0.2, so the fade takes 0.3 s, not the full time.
-		float t = showingProgress ? (quickFadeOutTime * text.color.a) : 0;
+		// Starts part way along the fade, where it reaches the current alpha. Example: alpha 0.4
+		// with quickFadeOutTime 0.5 gives t = 0.3, so the fade takes 0.2 s, not the full time.
+		float t = showingProgress ? (quickFadeOutTime * (1 - text.color.a)) : 0;
 		
 		showingProgress = true;
 		isFadingOut = true;

@@ -257,6 +257,8 @@ public class MenuManager : MonoBehaviour
 	
 	private void Awake()
 	{
+		// The title shows the last pack visited once the preloader has loaded everything.
+		Preloader.loadingCompleted += ForceUpdateTitleScreen;
 		// Get the current screen
 		currentScreen = Instantiate(titleScreenPrefab) as MenuObject;
 		currentScreen.transform.parent = this.transform;

@@ -173,7 +173,7 @@ public class NewsFeedDisplay : MonoBehaviour
         // Wait for MenuManager to be intialised to make sure newsfeed isn't over a popup
         while (!MenuManager.HasInitialised ||
                MenuManager.CurrentScreen != MenuManager.Screens.LevelPacks ||
-               MenuManager.MenuInputEnabled)
+               !MenuManager.MenuInputEnabled)
         {
             yield return new WaitForEndOfFrame();
         }

@@ -344,4 +344,36 @@ public class MenuTests
 			Assert.Contains("screen: Game", t.Screen);
 		}
 	}
+
+	/// <summary>Solving a level fades its progress text out from the alpha it has: shown fully, it does not vanish at once.</summary>
+	[Fact]
+	public void ProgressTextFadesOutFromItsAlphaWhenTheLevelIsSolved()
+	{
+		using (var t = new TestHost()) {
+			t.Run("click Play", "click First Steps", "click 1", "wait 3");
+			UILabel label = GameObject.Find("Level Progress").GetComponent<UILabel>();
+			Assert.Equal(1f, label.color.a);
+			float alpha = -1;
+			System.Action solved = () => alpha = label.color.a;
+			LevelProgressMonitor.allDispensersActivated += solved;
+			t.Run(FirstSteps[0]);
+			LevelProgressMonitor.allDispensersActivated -= solved;
+			Assert.InRange(alpha, 0.5f, 0.99f);
+		}
+	}
+
+	/// <summary>On a new start the title shows the background of the last pack visited.</summary>
+	[Fact]
+	public void TheTitleShowsTheLastPackVisitedAfterANewStart()
+	{
+		string prefs;
+		using (var t = new TestHost()) {
+			t.Run("click Play");
+			OpenGarden(t);
+			prefs = t.PrefsFile;
+		}
+		using (var t = new TestHost(prefs)) {
+			Assert.Equal("background2", GameObject.Find("Background").GetComponent<UISprite>().spriteName);
+		}
+	}
 }

@@ -306,4 +306,33 @@ public class ServicesTests
 			}
 		}, "GAME_LANGUAGE=French");
 	}
+
+	[Fact]
+	public void ANewsImageArrivingOnTheIdlePacksScreenShowsThereAndWaitsOutAPurchase()
+	{
+		With(() => {
+			using (var t = new TestHost()) {
+				t.Run("click Play");
+				Assert.True(UICamera.Click(GameObject.Find("02 pack3"))); // Google Play's purchase screen answers a second later
+				Object.FindObjectOfType<NewsFeedDisplay>().DisplayTexture(new Texture2D(2, 2), new Vector2(256, 128)); // as ServerValues does when the image comes
+				Assert.DoesNotContain("image News Image", t.Run("wait 0.9"));
+				Assert.Contains("image News Image", t.Run("wait 2"));
+			}
+		}, "GAME_SERVER=off");
+	}
+
+	/// <summary>The day milestones follow each other: a launch a day after the first boot sends Day1 alone, four days after, Day7.</summary>
+	[Fact]
+	public void DayMilestonesAreSentInTheirOwnWindows()
+	{
+		string prefs;
+		using (var t = new TestHost()) prefs = t.PrefsFile;
+		PersistantStore.SaveLong("Time_First_Boot", DeviceUtils.SecondsSinceEpoch - 25 * 3600);
+		using (var t = new TestHost(prefs)) {
+			Assert.Contains("Day1", t.Screen);
+			Assert.DoesNotContain("Day7", t.Screen);
+		}
+		PersistantStore.SaveLong("Time_First_Boot", DeviceUtils.SecondsSinceEpoch - 96 * 3600);
+		using (var t = new TestHost(prefs)) Assert.Contains("Day7 {DaysSinceFirstBoot=4}", t.Screen);
+	}
 }

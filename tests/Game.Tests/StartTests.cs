@@ -108,7 +108,7 @@ public class StartTests
 	}
 
 	/// <summary>A fire wall slides over a landed piece to the first free cell; a tractor wall crushes the piece it
-	/// passes.</summary>
+	/// passes, which then shows its crush (DisableWhenDispensedCrushed on the piece).</summary>
 	[Fact]
 	public void FireAndTractorWallsOnTheLiveBoard()
 	{
@@ -116,6 +116,7 @@ public class StartTests
 			Load(t, ".1..", "F...", ".1..", "T..1");
 			t.Run("swipe 3 1 down", "swipe 2 0 right", "swipe 1 1 down", "swipe 0 0 right");
 			Assert.Contains("    3 .*..\n    2 *of.\n    1 .*..\n    0 *xt1\n", Lf(t.Screen));
+			Assert.Contains("particles Crushed Particles", Engine.Played);
 		}
 	}
 
@@ -140,13 +141,43 @@ public class StartTests
 		}
 	}
 
+	/// <summary>Undoing a move into a deep cell takes back every landing it counted (the level-complete stagger
+	/// reads the count).</summary>
+	[Fact]
+	public void UndoOfAMoveIntoADeepCellTakesBackItsLandings()
+	{
+		using (var t = new TestHost()) {
+			Load(t, "3.:", "..1");
+			t.Run("swipe 1 0 right", "key escape");
+			Assert.Contains("    1 3.:\n", Lf(t.Screen));
+			Assert.Equal(0, Board.board.numDispensedLanded);
+		}
+	}
+
+	/// <summary>A level whose pieces all land in soil (no landing counted) still completes.</summary>
+	[Fact]
+	public void ALevelFilledWithSoilCompletes()
+	{
+		using (var t = new TestHost()) {
+			BoardData data = LevelModelSolverTests.Data("1.");
+			data.GetCellData(0, 1).AddCellObjectData(new CellObjectData(CellObjectType.SoilDispensed));
+			Load(t, data);
+			t.Run("swipe 0 0 right");
+			Assert.Contains("screen: LevelPacks", t.Screen);
+		}
+	}
+
 	static string Lf(string s) { return s.Replace("\r\n", "\n"); }
 
 	/// <summary>Loads a level made in code into the running game as the game loads a level of a sequence.
 	/// The rows as LevelModelSolverTests.Data reads them.</summary>
 	static void Load(TestHost t, params string[] lines)
 	{
-		BoardData data = LevelModelSolverTests.Data(lines);
+		Load(t, LevelModelSolverTests.Data(lines));
+	}
+
+	static void Load(TestHost t, BoardData data)
+	{
 		SavedBoardData level = ScriptableObject.CreateInstance<SavedBoardData>();
 		level.data = data;
 		LevelSequence sequence = Engine.Prefab("Level made in code").AddComponent<LevelSequence>();

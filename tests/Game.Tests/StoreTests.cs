@@ -203,4 +203,13 @@ public class StoreTests
 			Assert.Contains("dialog: Nothing to restore", t.Screen);
 		}
 	}
+
+	[Fact]
+	public void TheBundleCountdownRunsWithThePlayersTime()
+	{
+		using (var t = new TestHost()) {
+			Assert.Contains("label Time Left: 23:59:", t.Run("click Play"));
+			Assert.Contains("label Time Left: 23:58:", t.Run("wait 60"));
+		}
+	}
 }
