@@ -23,7 +23,11 @@ static partial class Scenes
 		GameObject game = Make.Root("Game Builder");
 		GameObject gameCamera = Make.Child(game, "Game Camera", 0, 0, -400);
 		Make.Add<Camera>(gameCamera, c => c.orthographicSize = Screen.height / 2f);
-		Make.Add<GameMainCamera>(gameCamera);
+		// Each pack's particles (blank placeholders) around the game camera.
+		Make.Add<GameMainCamera>(gameCamera, c => {
+			c.levelSequences = menuLevelSequences.levelSequences;
+			c.particles = System.Array.ConvertAll(c.levelSequences, seq => Make.Add<ParticleSystem>(Make.Prefab(seq.name + " Particles")).gameObject);
+		});
 		// The level progress text is seen with the game but outlives each build of it (going to the tutorial it shows the
 		// progress of the level built next: LevelProgressText.OnGoToTutorial).
 		UILabel progress = Make.Label(gameCamera, "Level Progress", "", 0, 380);

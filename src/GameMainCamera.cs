@@ -11,10 +11,12 @@ public class GameMainCamera : MonoBehaviour
 	{
         gameObject.SetActive(false);
         GameBuilder.Instance.SetGameMainCam(camera);
+		LevelSequenceController.levelLoadedEvent += UpdateParticles;
 	}
 
 	private void OnDestroy()
 	{
+		LevelSequenceController.levelLoadedEvent -= UpdateParticles;
 	}
 	
 	/// <summary>

@@ -376,4 +376,17 @@ public class MenuTests
 			Assert.Equal("background2", GameObject.Find("Background").GetComponent<UISprite>().spriteName);
 		}
 	}
+
+	/// <summary>The game camera carries the particles of the pack whose level is loaded.</summary>
+	[Fact]
+	public void TheGameCameraCarriesTheParticlesOfThePackPlayed()
+	{
+		using (var t = new TestHost()) {
+			t.Run("click Play", "click First Steps", "click 1");
+			Transform camera = GameBuilder.Instance.GameCam.transform;
+			string pack = LevelSequenceController.controller.CurrentLevelSequence.name;
+			Assert.Equal(pack + " Particles(Clone)", camera.Cast<Transform>().Single(c => c.GetComponent<ParticleSystem>() != null).name);
+		}
+	}
 }
+
