@@ -287,8 +287,9 @@ public class BundleDisplaySystem : MonoBehaviour
 					bundleDisplayButtons[i].UpdateLabels( bundleDisplayButtons[i].GetProductIdentifier() );
 				}
             }
-        } else if (!willDelayBundleShow && !isInitialising) {
-            // Only reached before Start built the list and while no delayed show is waiting.
+        } else if (!willDelayBundleShow && !isInitialising && levelPacksScreen != null) {
+            // Only reached before Start built the list and while no delayed show is waiting; before
+            // Start has the screen, Start itself shows what is due.
             CheckToShowBundleFromResync();
         }
     }

@@ -205,6 +205,17 @@ public class StoreTests
 	}
 
 	[Fact]
+	public void AStoreUpdateBeforeThePacksScreenStartsLeavesItsBundlesToStart()
+	{
+		using (var t = new TestHost()) {
+			UICamera.Click(GameObject.Find("Play"));
+			Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BundleDisplaySystem>() != null, 600);
+			StoreKit.GetInstance().Updated();
+			Assert.Contains("label Bundle Title: 3 pack special", t.Run("wait 2"));
+		}
+	}
+
+	[Fact]
 	public void TheBundleCountdownRunsWithThePlayersTime()
 	{
 		using (var t = new TestHost()) {
