@@ -33,7 +33,7 @@ public class CenterChildrenAroundPoint : MonoBehaviour
 		}
 		else
 		{
-			GeometryUtils.SetLocalY(transform, bounds.extents.y/-2 + centerPoint.y);
+			GeometryUtils.SetLocalY(transform, bounds.extents.y/-1 + centerPoint.y);
 		}
 	}
 }

@@ -27,6 +27,7 @@ public class LevelSelectButton: MonoBehaviour
     int levelIndex; // index in the above sequence that this button activates
 
     Material iconMaterial;
+    Texture2D builtThumbnail;
 
     static Color32 lightColor = new Color32(255, 246, 203, 180);
     static Color32 darkColor = new Color32(69, 19, 29, 180);
@@ -100,10 +101,10 @@ public class LevelSelectButton: MonoBehaviour
         label.text = (levelIndex + 1).ToString();
 
         // When the sequence holds no stored thumbnail, one is built from the board; the texture
-        // made here is not kept in the sequence.
+        // made here is not kept in the sequence, so OnDestroy frees it.
         if (thumbnail == null)
         {
-            thumbnail = CreateTextureFromBoardData(boardData);
+            thumbnail = builtThumbnail = CreateTextureFromBoardData(boardData);
         }
 
         if (sashContent != null)
@@ -302,8 +303,9 @@ public class LevelSelectButton: MonoBehaviour
 
         // When the padding rows or columns are odd, the board sits half a cell off centre, and
         // this shifts the icon back by half a cell.
-        float centeringYOffset = ((rows - boardData.Rows) % 2) * 0.5f * (size / boardData.Rows);
-        float centeringXOffset = ((cols - boardData.Cols) % 2) * 0.5f * (size / boardData.Cols);
+        // A cell is size over the longer side on both axes.
+        float centeringYOffset = ((rows - boardData.Rows) % 2) * 0.5f * (size / Mathf.Max(boardData.Rows, boardData.Cols));
+        float centeringXOffset = ((cols - boardData.Cols) % 2) * 0.5f * (size / Mathf.Max(boardData.Rows, boardData.Cols));
 
         // The offset is added to the existing position, so calling BuildIcon twice on one button
         // moves the icon twice.
@@ -332,6 +334,10 @@ public class LevelSelectButton: MonoBehaviour
             Destroy(iconMaterial);
         }
         iconMaterial = null;
+        if (builtThumbnail != null)
+        {
+            Destroy(builtThumbnail);
+        }
     }
 
     private static bool HasDispenser(ReadOnlyCollection<CellObjectData> cellObjectData)

@@ -154,7 +154,7 @@ public class MenuButtonLevelPack : MonoBehaviour
         Vector3 tickStartScale = new Vector3(21.5f, 16.75f, 1.0f);
         // Overshoot to 1.25 times the final size, e.g. 86 by 67 becomes 107.5 by 83.75, then
         // settle back. The start scale is a quarter of the target.
-        Vector2 tickMidScale = tickTargetScale * 1.25f;
+        Vector3 tickMidScale = tickTargetScale * 1.25f;
         tick.transform.localScale = tickStartScale;
         tick.enabled = true;
 

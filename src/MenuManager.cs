@@ -554,7 +554,7 @@ public class MenuManager : MonoBehaviour
 	{
 		// Only one background atlas instance exists at a time; it is replaced when the sequence's
 		// atlas differs.
-		if (backgroundAtlasObject != null && !backgroundAtlasObject.name.Contains(seq.atlasReference.name)) {
+		if (backgroundAtlasObject != null && (seq.atlasReference == null || !backgroundAtlasObject.name.Contains(seq.atlasReference.name))) {
 			Destroy (backgroundAtlasObject);
 			backgroundAtlasObject = null;
 		}

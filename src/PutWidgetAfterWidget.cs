@@ -48,7 +48,7 @@ public class PutWidgetAfterWidget : MonoBehaviour
 			if(willCenter)
 				GeometryUtils.SetLocalX(transform, follow.transform.localPosition.x);
 			else
-				GeometryUtils.SetLocalX(transform, follow.transform.localPosition.x - (float)follow.relativeSize.x*follow.transform.localScale.x + offset);
+				GeometryUtils.SetLocalX(transform, follow.transform.localPosition.x + (float)follow.relativeSize.x*follow.transform.localScale.x + offset);
 				
 		}
 	}
