@@ -46,6 +46,8 @@ public class AssetBundleReference : MonoBehaviour {
 			complete += perItem;
 		}
 
+		// Frees the bundle but keeps the assets loaded from it, so the same data can load again.
+		bundle.Unload(false);
 		percentLoaded = 1.0f;
 	}
 }

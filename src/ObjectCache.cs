@@ -189,7 +189,8 @@ public class ObjectCache : MonoBehaviour
 			// over total, e.g. 30 of 120 gives 0.25.
 			while (loaded < totalObjectsToLoad)
 			{
-				loaded += LoadForSeconds(secondsToSpendLoadingInOneFrame);
+				int loadedInSlice = LoadForSeconds(secondsToSpendLoadingInOneFrame);
+				loaded += loadedInSlice;
 
 				loadingPercentComplete = (float)loaded / totalObjectsToLoad;
 
@@ -197,7 +198,7 @@ public class ObjectCache : MonoBehaviour
 				
 				// Stops if a slice loaded nothing, so the loop can't spin forever once targets are
 				// met.
-				if (loaded == 0) 
+				if (loadedInSlice == 0) 
 				{
 					break;
 				}

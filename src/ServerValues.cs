@@ -413,18 +413,16 @@ public class ServerValues : MonoBehaviour
 		ArrayList availableSales = jsonObj["salesBundles"] as ArrayList;
 		if(availableSales != null && availableSales.Count > 0)
 		{
-			// Each element is cast to string by the foreach, so a non-string element throws before
-			// the type check below.
-			foreach(string bundleSku in availableSales)
+			// Elements that are not strings are skipped.
+			foreach(object bundleSku in availableSales)
 			{
-				if(bundleSku.GetType() == typeof(string))
+				if(bundleSku is string)
 				{
 					SetProductOnSale(bundleSku.ToString(), true);
 					
 					// The top-level minPacksToPurchase applies to every bundle on sale. If it is
-					// missing, ToString on null throws. If it does not parse, the stored minimum
-					// for that bundle is left as is.
-					string minPacksToPurchase = jsonObj["minPacksToPurchase"].ToString();
+					// missing or does not parse, the stored minimum for that bundle is left as is.
+					string minPacksToPurchase = System.Convert.ToString(jsonObj["minPacksToPurchase"]);
 					int minPackValue = PromoPurchase.GetMinLevelPacksToPurchaseInPromo(bundleSku.ToString());
 					bool validExpiryTime = int.TryParse(minPacksToPurchase, out minPackValue);
 					if(validExpiryTime)
@@ -463,7 +461,12 @@ public class ServerValues : MonoBehaviour
 			{
 				Hashtable newsFeedMessage = newsFeedMessages[0] as Hashtable;
 				
-				// Missing url or href keys throw here, before the id is checked.
+				// A message that is not an object or lacks its url or href is ignored, as one without
+				// an id is.
+				if(newsFeedMessage == null || newsFeedMessage["url"] == null || newsFeedMessage["href"] == null)
+				{
+					return;
+				}
 				string bannerImageUrl = newsFeedMessage["url"].ToString();
 				string bannerHref = newsFeedMessage["href"].ToString();
 				
@@ -491,15 +494,15 @@ public class ServerValues : MonoBehaviour
 				}
 				
 				int bannerImageWidth = 1;
-				// TryParse writes 0 on failure, so an unparseable width becomes 0, not 1. A width
-				// of 0 still passes the check below.
-				if(int.TryParse(newsFeedMessage["width"].ToString(), out bannerImageWidth))
+				// TryParse writes 0 on failure, so a missing or unparseable width becomes 0, which
+				// the check below skips.
+				if(int.TryParse(System.Convert.ToString(newsFeedMessage["width"]), out bannerImageWidth))
 				{
 					SaveInt(NEWS_FEED_IMAGE_WIDTH_KEY, bannerImageWidth);
 				}
 				
 				int bannerImageHeight = 1;
-				if(int.TryParse(newsFeedMessage["height"].ToString(), out bannerImageHeight))
+				if(int.TryParse(System.Convert.ToString(newsFeedMessage["height"]), out bannerImageHeight))
 				{
 					SaveInt(NEWS_FEED_IMAGE_HEIGHT_KEY, bannerImageHeight);
 				}
@@ -507,9 +510,9 @@ public class ServerValues : MonoBehaviour
 				SaveString(NEWS_FEED_IMAGE_URL_KEY, bannerImageUrl);
 				SaveString(NEWS_FEED_HREF_KEY, bannerHref);
 				
-				// A width or height of exactly 1 skips display. That covers a server-sent 1, since
-				// a missing key throws above.
-				if(bannerImageWidth != 1 && bannerImageHeight != 1)
+				// A width or height of 1 or less skips display: a server-sent 1, or a missing or
+				// unparseable size.
+				if(bannerImageWidth > 1 && bannerImageHeight > 1)
 				{
 					DisplayNewsFeedImage( bannerImageUrl, new Vector2(bannerImageWidth, bannerImageHeight) );
 				}
@@ -613,7 +616,9 @@ public class ServerValues : MonoBehaviour
 		}
 		catch(System.Exception e)
 		{
+			isRequestingTexture = false;
 			Debug.LogError(e.Message);
+			yield break;
 		}
 		
 		while(www.isDone == false)

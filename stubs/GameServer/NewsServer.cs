@@ -14,6 +14,8 @@ namespace GameServer
 		public static readonly List<string> Requests = new List<string>();
 		/// <summary>The bundles the reply puts on sale, set by the host from the game's own product ids (never written in a file).</summary>
 		public static string[] SalesBundles = new string[0];
+		/// <summary>When set (by a test), the JSON served in place of www/newsfeed.json.</summary>
+		public static string Feed;
 		static HttpListener listener;
 
 		public static void Start(int port)
@@ -58,7 +60,8 @@ namespace GameServer
 			{
 				// The image URL in the JSON names this server as the client reached it; the sales list is filled in.
 				string sales = string.Join(", ", Array.ConvertAll(SalesBundles, b => "\"" + b + "\""));
-				reply = Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{{host}}", c.Request.Url.Authority).Replace("\"{{salesBundles}}\"", sales));
+				string json = Feed != null && Path.GetFileName(file) == "newsfeed.json" ? Feed : File.ReadAllText(file);
+				reply = Encoding.UTF8.GetBytes(json.Replace("{{host}}", c.Request.Url.Authority).Replace("\"{{salesBundles}}\"", sales));
 				c.Response.ContentType = "application/json";
 			}
 			else

@@ -82,6 +82,7 @@ namespace UnityEngine
 	{
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary) { return new AssetBundleCreateRequest { assetBundle = new AssetBundle() }; }
 		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { asset = Resources.Load(name, type) }; }
+		public void Unload(bool unloadAllLoadedObjects) { } // nothing is held here
 	}
 
 	public class AssetBundleCreateRequest : AsyncOperation

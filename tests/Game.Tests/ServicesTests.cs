@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Device;
@@ -334,5 +335,56 @@ public class ServicesTests
 		}
 		PersistantStore.SaveLong("Time_First_Boot", DeviceUtils.SecondsSinceEpoch - 96 * 3600);
 		using (var t = new TestHost(prefs)) Assert.Contains("Day7 {DaysSinceFirstBoot=4}", t.Screen);
+	}
+
+	/// <summary>The news server's usual reply, and its one message.</summary>
+	static readonly string Feed = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameServer", "www", "newsfeed.json"));
+	const string Message = "{ \"id\": \"news1\", \"url\": \"http://{{host}}/banner.png\", \"href\": \"http://www.example.com/news\", \"width\": 256, \"height\": 128 }";
+
+	/// <summary>Starts with the news server answering json, clicks Play and runs body.</summary>
+	static void WithFeed(string json, Action<TestHost> body)
+	{
+		NewsServer.Feed = json;
+		try { using (var t = new TestHost()) { t.Run("click Play"); body(t); } }
+		finally { NewsServer.Feed = null; }
+	}
+
+	[Fact]
+	public void SalesWithoutAMinimumOrWithANonStringEntryStillGoOnSaleAndTheNewsShows()
+	{
+		foreach (string feed in new[] { Feed.Replace("\"minPacksToPurchase\": 2,", ""), Feed.Replace("\"{{salesBundles}}\"", "7, \"{{salesBundles}}\"") })
+			WithFeed(feed, t => {
+				Assert.Contains("image News Image: http://127.0.0.1:8765/banner.png", t.Screen);
+				Assert.All(PromoBundles.BundleKeys, b => Assert.True(ServerValues.IsProductOnSale(b)));
+			});
+	}
+
+	[Fact]
+	public void ANewsMessageLackingAFieldOrNotAnObjectIsSkippedAndTheRequestEnds()
+	{
+		Assert.Contains(Message, Feed);
+		string[] fields = { "\"url\": \"http://{{host}}/banner.png\", ", "\"href\": \"http://www.example.com/news\", ", "\"width\": 256, ", ", \"height\": 128" };
+		foreach (string message in fields.Select(f => Message.Replace(f, "")).Append("\"news1\""))
+			WithFeed(Feed.Replace(Message, message), t => {
+				Assert.DoesNotContain("News Image", t.Run("wait 1"));
+				FieldInfo requesting = typeof(ServerValues).GetField("isRequestingServerValues", BindingFlags.NonPublic | BindingFlags.Instance);
+				Assert.False((bool)requesting.GetValue(Object.FindObjectOfType<ServerValues>()), message);
+			});
+	}
+
+	/// <summary>The cache's loading ends once its pools are full, also when a board took objects meanwhile and grew part of them.</summary>
+	[Fact]
+	public void CacheLoadingEndsWhenItsPoolsAreFilledMeanwhile()
+	{
+		using (var t = new TestHost()) {
+			t.Run("click Play", "click Garden", "answer 0", "click Garden"); // Garden raises its pools' targets
+			ObjectCache cache = ObjectCache.Instance;
+			cache.BeginLoadingSequence(); // counts 3 short in Garden's minimum (2 cells, 1 leap dispenser); slices from the next frame
+			foreach (ObjectCache.PooledItem pool in cache.cachedCellObjects.Where(p => p.template.type != CellObjectType.CellDisplay))
+				while (pool.PoolSize < pool.Target) ObjectCache.Get(pool.template.type);
+			t.Run("wait 1");
+			Assert.False(cache.IsLoading());
+			Assert.Equal(1f, cache.GetPercentComplete());
+		}
 	}
 }
