@@ -61,6 +61,7 @@ public class LevelSolutionsCounter : ThreadOwner
 		{
             solutions = null;
             solutionCount = -1;
+            this.stopAfterSolutionCount = stopAfterSolutionCount;
 			this.board = board.Clone();
 			thread = new Thread(CountSolutions);
 			thread.Priority = System.Threading.ThreadPriority.Lowest;
@@ -72,16 +73,18 @@ public class LevelSolutionsCounter : ThreadOwner
 	public void Abort()
 	{
         this.solutions = null;
-		if (thread != null)
+		// Read once: the worker clears the field when it finishes.
+		Thread running = thread;
+		if (running != null)
 		{
             isThreadFinishing = true;
 			// Waits up to 3 seconds for the search to see the stop flag, then forces Thread.Abort.
-			if (!thread.Join(3000))
+			if (!running.Join(3000))
 			{
 				Debug.LogError("Failure To abort LevelEditorSolutionsCounter thread. "
 					+ "Consider checking thread.IsThreadFinishing more often. "
 					+ "Please Restart Unity");
-				thread.Abort();
+				running.Abort();
 			}
 			thread = null;	
 		}

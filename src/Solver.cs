@@ -42,10 +42,17 @@ public class FireWallSolver : MoveSolver {
 		
 		// tracking is super-useful
 		int totalMoves = 0;
+		// Each cell reached, with the direction and portal state it was reached in.
+		HashSet<string> visitedStates = new HashSet<string>();
 		
-		// The walk ends at the board edge. Only dispensed[0] is considered, since a fire wall
-		// yields a single target.
+		// The walk ends at the board edge, or fails when it comes round to a cell in the same
+		// state again (a loop of arrows or portals). Only dispensed[0] is considered, since a fire
+		// wall yields a single target.
 		while (IsGoodCell(board, nextCell, dispensed[0])) {
+			if (!visitedStates.Add(nextCell.row + "," + nextCell.col + "," + direction + "," + backwardsPortalPairId)) {
+				move.willBeSuccessful = false;
+				break;
+			}
 			
 			ICellObject[] cellObjects = nextCell.GetCellObjects();
 			

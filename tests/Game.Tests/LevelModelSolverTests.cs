@@ -109,6 +109,35 @@ public class LevelModelSolverTests
 		Assert.Equal(1, board.GetCell(0, 2).AvailableDepth);
 	}
 
+	/// <summary>A fire wall turned round a loop of arrows, with nowhere to land, fails its move.</summary>
+	[Fact]
+	public void FireWallGoingRoundALoopOfArrowsFails()
+	{
+		BoardData data = Data("#^^", "F^^");
+		data.GetCellData(1, 1).CellObjects[0].PushDirection = CellDirection.Right;
+		data.GetCellData(1, 2).CellObjects[0].PushDirection = CellDirection.Down;
+		data.GetCellData(0, 2).CellObjects[0].PushDirection = CellDirection.Left;
+		SolveableBoard board = new SolveableBoard(data);
+
+		System.Threading.Tasks.Task<BoardMove> move = System.Threading.Tasks.Task.Run(() => Move(board, 0, 0, CellDirection.Right));
+		Assert.True(move.Wait(2000));
+		Assert.False(move.Result.willBeSuccessful);
+	}
+
+	/// <summary>The counter stops at the limit it is run with.</summary>
+	[Fact]
+	public void LevelSolutionsCounterStopsAtTheLimitItIsRunWith()
+	{
+		BoardData board = new FlashXMLLoader(Solvable).BoardData;
+		LevelSolutionsCounter counter = new LevelSolutionsCounter();
+
+		counter.Run(board, 1);
+
+		Assert.True(SpinWait.SpinUntil(() => counter.IsReady, 10000));
+		Assert.Equal(1, counter.ConstrainedNumSolutions);
+		Assert.Equal("1 (0 illegal) + More", counter.SolutionCount);
+	}
+
 	// Rows from the top; '.' empty, ':' two deep, '#' unusable, digit: leap dispenser of that many
 	// pieces, 'F' fire wall, 'T' tractor wall, 'o' a landed leap piece, '^' arrow up, 'P' portal of pair 1.
 	static SolveableBoard Board(params string[] lines)
