@@ -86,7 +86,7 @@ public class CellBackgrounds: MonoBehaviour {
 	
 	/// <summary>
 	/// Row names carry the row number plus the skipped offset rows, so the index is shifted by one
-	/// here to match. Matching is by substring, so "_1" also matches "_10".
+	/// here to match. The name must end with the number, so row 1 does not match row 10.
 	/// </summary>
 	public GameObject GetChildLevelHighlightRow(int rowIndex)
 	{
@@ -94,7 +94,7 @@ public class CellBackgrounds: MonoBehaviour {
 		rowIndex += 1;
 		if (childLevelHighlightRows == null) return null;
 		foreach(GameObject go in childLevelHighlightRows) {
-			if(go.name.IndexOf(string.Format("_{0}", rowIndex.ToString())) != -1) {
+			if(go.name.EndsWith(string.Format("_{0}", rowIndex.ToString()))) {
 				return go;
 			}
 		}
@@ -206,11 +206,13 @@ public class CellBackgrounds: MonoBehaviour {
 	{
 		int row = 0, col = 0;
 		int totalTriCount = 0;
-		// The counting pass reads cells from (0,0) with no row or column offset, while the fill
-		// pass below uses the centred offsets.
+		// Centres an 8-row by 6-column window on the board; e.g. a 10x8 board gives offsets (1,1).
+		// A board smaller than the window gives negative offsets. Both passes read the same cells.
+		int rowOffset = (Board.board.Rows - 8) / 2;
+		int colOffset = (Board.board.Cols - 6) / 2;
 		for (int i = 0; i < totalCellCount; ++i)
 		{
-			ICell cell = Board.board.GetCell(row, col);
+			ICell cell = Board.board.GetCell(row + rowOffset, col + colOffset);
 
 			if (cell.Useable)
 			{
@@ -232,10 +234,6 @@ public class CellBackgrounds: MonoBehaviour {
 			}
 		}
 
-		// Centres an 8-row by 6-column window on the board; e.g. a 10x8 board gives offsets (1,1).
-		// A board smaller than the window gives negative offsets.
-		int rowOffset = (Board.board.Rows - 8) / 2;
-		int colOffset = (Board.board.Cols - 6) / 2;
 		Vector3 newCellZeroOrigin = Board.board.GetCellPosition(rowOffset, colOffset);
 		// Moves this object so the prebuilt mesh's cell 0 lines up with the board cell at the
 		// offset.
@@ -667,7 +665,7 @@ public class CellBackgrounds: MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Walks the same cells in the same order as BuildCornices but without the centring offsets.
+	/// Walks the same cells in the same order as BuildCornices, with the same centring offsets.
 	/// </summary>
 	private int GetTotalTriCountToBuildCornices()
 	{
@@ -675,9 +673,11 @@ public class CellBackgrounds: MonoBehaviour {
 
 		int row = 0;
 		int col = 0;
+		int rowOffset = (Board.board.Rows - 8) / 2;
+		int colOffset = (Board.board.Cols - 6) / 2;
 		for (int i = 0; i < totalCellCount; ++i)
 		{
-			ICell cell = Board.board.GetCell(row, col);
+			ICell cell = Board.board.GetCell(row + rowOffset, col + colOffset);
 			totalTriCount += CountCorniceVerticesForCell(cell, borderTriData);
 			
 			col++;
@@ -819,10 +819,6 @@ public class CellBackgrounds: MonoBehaviour {
 		}		
 		return countVerts;
 	}
-	/// <summary>
-	/// Counts BEVEL_BR_BEND_UP and BEVEL_BL_BEND_UP, while BuildUnusableCellBottom pushes the
-	/// BEND_DOWN pieces, so the counts only agree when those pieces have the same vertex count.
-	/// </summary>
 	private int CountBottomCorniceVerticesForUnusableCell(ICell cell, TriangleDatas[] triDatas)
 	{
 		int countVerts = 0;
@@ -830,9 +826,9 @@ public class CellBackgrounds: MonoBehaviour {
 		if (cell.down.Useable)
 		{
 			if (cell.right.Useable && !cell.down.right.Useable)
-				countVerts += triDatas[BEVEL_BR_BEND_UP].NumVerts;
+				countVerts += triDatas[BEVEL_BR_BEND_DOWN].NumVerts;
 			if (cell.left.Useable && !cell.down.left.Useable)
-				countVerts += triDatas[BEVEL_BL_BEND_UP].NumVerts;
+				countVerts += triDatas[BEVEL_BL_BEND_DOWN].NumVerts;
 		}
 		return countVerts;
 	}

@@ -143,9 +143,7 @@ public class CellData
 		set {
 			if (useable != value) {
 				useable = value;
-				if (useable) {
-					cellObjects = new CellObjectData[0];
-				}
+				cellObjects = new CellObjectData[0];
 			}
 		}
 	}

@@ -257,9 +257,9 @@ public class DispensedFireWall : Dispensed
         Cell targetCell = restingCell as Cell;
 
         CellDisplay disp = targetCell.GetCellObject<CellDisplay>();
-        // cellUsedMarker is null when the target cell has no CellDisplay.
+        // cellUsedMarker is null when the target cell has no CellDisplay; such a cell is not marked.
         MarkCellAsUsed cellUsedMarker = disp != null ? disp.GetComponent<MarkCellAsUsed>() : null;
-        cellUsedMarker.MarkWillBeUsed();
+        if (cellUsedMarker != null) cellUsedMarker.MarkWillBeUsed();
 
         // Prepare this item for the animation for the animation
         Transform animContainer = boneAnimation.transform.parent;
@@ -337,7 +337,7 @@ public class DispensedFireWall : Dispensed
                 // Any earlier locking coroutine is cancelled so that only one of them sets the
                 // depth when it finishes.
                 StopCoroutine("LockingAnimCoroutine");
-                StartCoroutine(LockingAnimCoroutine());
+                StartCoroutine("LockingAnimCoroutine");
                 // Re-set bone animation parent position
                 animContainer.localPosition = Vector3.zero;
 
@@ -355,7 +355,7 @@ public class DispensedFireWall : Dispensed
                 
                 // The cell is marked as used only after the wall arrives; before the move it was
                 // only marked as going to be used.
-                cellUsedMarker.MarkAsUsed();
+                if (cellUsedMarker != null) cellUsedMarker.MarkAsUsed();
                 yield break;
             }
         }

@@ -169,7 +169,7 @@ public class DispensedTractorWall : Dispensed
                 if (stackIndexAnim > 0)
                 {
                     StopCoroutine("CrossFadeReverseStackingAnim");
-                    StartCoroutine(CrossFadeReverseStackingAnim());
+                    StartCoroutine("CrossFadeReverseStackingAnim");
                     // Cleared after the coroutine starts, so a second Unstack plays idle instead
                     // of reversing again.
                     stackIndexAnim = 0;
@@ -262,8 +262,8 @@ public class DispensedTractorWall : Dispensed
 
         CellDisplay disp = targetCell.GetCellObject<CellDisplay>();
         MarkCellAsUsed cellUsedMarker = disp != null ? disp.GetComponent<MarkCellAsUsed>() : null;
-        // cellUsedMarker is null when the target cell has no CellDisplay.
-        cellUsedMarker.MarkWillBeUsed();
+        // cellUsedMarker is null when the target cell has no CellDisplay; such a cell is not marked.
+        if (cellUsedMarker != null) cellUsedMarker.MarkWillBeUsed();
 
         // Prepare this item for the animation for the animation
         Transform animContainer = boneAnimation.transform.parent;
@@ -307,7 +307,7 @@ public class DispensedTractorWall : Dispensed
                 // Any earlier locking coroutine is cancelled so that only one of them sets the
                 // depth when it finishes.
                 StopCoroutine("LockingAnimCoroutine");
-                StartCoroutine(LockingAnimCoroutine());
+                StartCoroutine("LockingAnimCoroutine");
                 
                 // Re-set bone animation parent position
                 animContainer.localPosition = Vector3.zero;
@@ -324,7 +324,7 @@ public class DispensedTractorWall : Dispensed
                 // This has reached the end of its path, so stop this coroutine
                 isMoving = false;
                 
-                cellUsedMarker.MarkAsUsed();
+                if (cellUsedMarker != null) cellUsedMarker.MarkAsUsed();
                 yield break;
             }
         }

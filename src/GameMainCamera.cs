@@ -6,6 +6,7 @@ public class GameMainCamera : MonoBehaviour
 	public GameObject[] particles;
 
 	private GameObject childParticles;
+	private GameObject childParticlesPrefab;
 
 	private void Awake()
 	{
@@ -42,7 +43,7 @@ public class GameMainCamera : MonoBehaviour
 		// An unlisted sequence leaves the current effect untouched.
 		if (seqIndex!=-1)
 		{
-			if (childParticles!=null && childParticles!=particles[seqIndex])
+			if (childParticles!=null && childParticlesPrefab!=particles[seqIndex])
 			{
 				DestroyImmediate(childParticles);
 				childParticles=null;
@@ -51,6 +52,7 @@ public class GameMainCamera : MonoBehaviour
 			if (childParticles==null && particles[seqIndex]!=null)
 			{
 				childParticles=Instantiate(particles[seqIndex], Vector3.zero, Quaternion.identity) as GameObject;
+				childParticlesPrefab=particles[seqIndex];
 				childParticles.transform.parent=gameObject.transform;
 				// Resets the offset so the effect sits at the camera's origin after parenting.
 				childParticles.transform.localPosition=Vector3.zero;

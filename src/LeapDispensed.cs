@@ -438,9 +438,9 @@ public class LeapDispensed : Dispensed
         CellDisplay disp = targetCell.GetCellObject<CellDisplay>();
 
         MarkCellAsUsed cellUsedMarker = disp != null ? disp.GetComponent<MarkCellAsUsed>() : null;
-        // Reserves the target cell before the piece moves; this needs a MarkCellAsUsed on the
-        // target's CellDisplay.
-        cellUsedMarker.MarkWillBeUsed();
+        // Reserves the target cell before the piece moves; a target with no CellDisplay (so no
+        // MarkCellAsUsed) is not marked.
+        if (cellUsedMarker != null) cellUsedMarker.MarkWillBeUsed();
 
         transform.position = (startCell as Cell).position;
 
@@ -466,7 +466,7 @@ public class LeapDispensed : Dispensed
             {
                 // Stores how much eased time each step adds, so the differences add up to
                 // Easing.EaseIn(1) over the whole path.
-                easedTimesBetweenCells[i] = Easing.EaseIn(moveTimePerCell * (i + 1) / totalMoveTime, easing) - (i > 0 ? easedTimesBetweenCells[i - 1] : 0);
+                easedTimesBetweenCells[i] = Easing.EaseIn(moveTimePerCell * (i + 1) / totalMoveTime, easing) - Easing.EaseIn(moveTimePerCell * i / totalMoveTime, easing);
             }
         }
 
@@ -571,7 +571,7 @@ public class LeapDispensed : Dispensed
 
                             // Soil marks the cell at once; the shared MarkAsUsed below is skipped
                             // so it is not called twice.
-                            cellUsedMarker.MarkAsUsed();
+                            if (cellUsedMarker != null) cellUsedMarker.MarkAsUsed();
                             hasMarkedAsUsed = true;
 
                             StopCoroutine("LockingIntoSoilAnimCoroutine");
@@ -606,7 +606,7 @@ public class LeapDispensed : Dispensed
                     }
                 }
 
-                if (!hasMarkedAsUsed)
+                if (!hasMarkedAsUsed && cellUsedMarker != null)
                 {
                     cellUsedMarker.MarkAsUsed();
                 }

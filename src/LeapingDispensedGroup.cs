@@ -140,7 +140,7 @@ public class LeapingDispensedGroup : DispensedGroup
             }
 
             StopCoroutine("StackCompletedCoroutine");
-            StartCoroutine(StackCompletedCoroutine());
+            StartCoroutine("StackCompletedCoroutine");
 
             if (soundToPlayWhenComplete)
                 soundToPlayWhenComplete.Play();

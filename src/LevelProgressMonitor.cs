@@ -126,6 +126,7 @@ public class LevelProgressMonitor : MonoBehaviour {
 		StopAllCoroutines();
 
 		completing = false;
+		beganCompleting = false;
 		forceCompleting = false;
 		monitoring = false;
 		triggeredAllDispensers = false;
@@ -207,10 +208,14 @@ public class LevelProgressMonitor : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Runs on every level load. On the game screen it first decides on one of the one-time
-	/// prompts, then restarts the completion loop so only one loop runs at a time.
+	/// Runs on every level load. It stops a completion loop still running, then on the game screen
+	/// decides on one of the one-time prompts, and starts the completion loop anew.
 	/// </summary>
 	public void StartMonitoring() {
+		if (monitoring) {
+			InteruptLevelCompletion();
+		}
+		
 		if (MenuManager.CurrentScreen == MenuManager.Screens.Game) {     
 			if (!PersistantStore.GetBool (HAS_PROMPTED_FIRST_LEVEL_KEY, false)) { // Hack to exclude the first level in the initial welcome pack
                 // Welcome pack B is left out here; it is the pack that leads to the share prompt
@@ -244,10 +249,6 @@ public class LevelProgressMonitor : MonoBehaviour {
 					}
 				}
 			}
-		}
-		
-		if (monitoring) {
-			InteruptLevelCompletion();
 		}
 		
 		StartCoroutine(MonitorCompletion());

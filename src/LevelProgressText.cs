@@ -37,6 +37,7 @@ public class LevelProgressText : MonoBehaviour {
 		LevelBuilder.boardLoadedEvent -= HideProgress;
 		LevelProgressMonitor.allDispensersActivated -= HideProgressAnimated;
 		MenuManager.goToTutorial -= OnGoToTutorial;
+		LevelBuilder.boardLoadedEvent -= OnBoardLoadedShowTutorialProgress;
 	}
 	
 	/// <summary>

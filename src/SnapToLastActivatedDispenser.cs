@@ -91,12 +91,11 @@ public class SnapToLastActivatedDispenser : MonoBehaviour
     
     void TriggerUndoSymbolFadeIn() {
         CancelUndoSymbol();
-        StartCoroutine(UndoSymbolFadeIn());
+        StartCoroutine("UndoSymbolFadeIn");
     }
     
     /// <summary>
-    /// StopCoroutine by name only stops coroutines started by name, so the flag is what actually
-    /// ends a running fade.
+    /// The fade is started by name, so stopping it by name ends a running fade.
     /// </summary>
     void CancelUndoSymbol() {
         isUndoSymbolFadingIn = false;

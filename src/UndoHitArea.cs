@@ -71,7 +71,8 @@ public class UndoHitArea : MonoBehaviour
 		else
 		{
 			// Resets the press whenever input is disabled, so a release after re-enabling is
-			// ignored.
+			// ignored; a button shown pressed is shown released.
+			if (isWaitingOnRelease) DisplayReleased();
 			isWaitingOnRelease = false;	
 		}
 	}

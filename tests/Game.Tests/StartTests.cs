@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -165,6 +166,96 @@ public class StartTests
 			t.Run("swipe 0 0 right");
 			Assert.Contains("screen: LevelPacks", t.Screen);
 		}
+	}
+
+	/// <summary>The cell backgrounds and bevels are built for an 8 by 6 window centred on the board: a board of 10 rows
+	/// (as a Board allowing them holds) whose first and last rows are unusable draws as a full 8 by 6 board.</summary>
+	[Fact]
+	public void ABoardLargerThanTheBackgroundWindowDrawsItsCentredCells()
+	{
+		using (var t = new TestHost()) {
+			string[] full = Enumerable.Repeat("......", 8).ToArray();
+			Load(t, full);
+			int[] background = Triangles("Cell Backgrounds"), bevel = Triangles("BEVEL");
+			Board.board.maxBoardRows = 10;
+			Load(t, new[] { "######" }.Concat(full).Concat(new[] { "######" }).ToArray());
+			Assert.Equal(10, Board.board.Rows);
+			Assert.Equal(background, Triangles("Cell Backgrounds"));
+			Assert.Equal(bevel, Triangles("BEVEL"));
+		}
+	}
+
+	/// <summary>An unusable cell above a usable one, beside a usable cell over an unusable one, gets the bend down
+	/// piece of the bevel, counted as such where that piece has more triangles than the bend up.</summary>
+	[Fact]
+	public void AnUnusableCellsBevelBendIsCountedAsTheBendItDraws()
+	{
+		using (var t = new TestHost()) {
+			TriangleDatas[] bevels = new TriangleDatas[12];
+			for (int i = 0; i < bevels.Length; i++) {
+				bool bendDown = i == CellBackgrounds.BEVEL_BR_BEND_DOWN || i == CellBackgrounds.BEVEL_BL_BEND_DOWN;
+				bevels[i] = new TriangleDatas(bendDown ? new[] { 0, 1, 2, 2, 1, 3 } : new[] { 0, 1, 2 }, 4 * i);
+			}
+			typeof(CellBackgrounds).GetField("borderTriData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.SetValue(GameObject.Find("Cell Backgrounds").GetComponent<CellBackgrounds>(), bevels);
+			Load(t, "#.", ".#");
+			// Eight pieces: the two usable cells' three corners each, the unusable cells' bend up and bend down.
+			Assert.Equal(7 * 3 + 6, Triangles("BEVEL").Length);
+		}
+	}
+
+	static int[] Triangles(string name) { return GameObject.Find(name).GetComponent<MeshFilter>().sharedMesh.triangles; }
+
+	/// <summary>A level completion forced while the level completes (here loading the level again) leaves the game
+	/// taking swipes: the level is solved again.</summary>
+	[Fact]
+	public void ALevelCompletionForcedWhileCompletingLeavesInputOn()
+	{
+		using (var t = new TestHost()) {
+			t.Run("click Play", "click First Steps", "click 1");
+			Forcer forcer = new GameObject("Forcer").AddComponent<Forcer>();
+			LevelProgressMonitor.levelBeganCompleting += forcer.Began;
+			t.Run("swipe 0 0 right");
+			LevelProgressMonitor.levelBeganCompleting -= forcer.Began;
+			Assert.True(forcer.forced);
+			Assert.Contains("    0 2..\n", Lf(t.Screen));
+			Assert.Contains("sound level complete", t.Run("swipe 0 0 right"));
+		}
+	}
+
+	class Forcer : MonoBehaviour
+	{
+		public bool began, forced;
+		public void Began() { began = true; }
+		void Update()
+		{
+			if (began && !forced) {
+				forced = true;
+				Board.board.ForceLevelCompletion(0);
+			}
+		}
+	}
+
+	/// <summary>An eased slide (here linear) over three cells takes the curve's one second, give or take a frame a cell.</summary>
+	[Fact]
+	public void AnEasedSlideOverThreeCellsTakesTheCurvesTime()
+	{
+		using (var t = new TestHost()) {
+			Load(t, ".11.", "1...");
+			t.Run("swipe 1 1 down", "swipe 1 2 down");
+			Timer timer = new GameObject("Timer").AddComponent<Timer>();
+			timer.piece = ((Cell)Board.board.GetCell(0, 0)).GetCellObject<Dispenser>().GetComponent<DispensedGroup>().Objects[0] as LeapDispensed;
+			timer.piece.willApplyEasingOnSlide = true;
+			t.Run("swipe 0 0 right");
+			Assert.InRange(timer.moved, 1f, 1.2f);
+		}
+	}
+
+	class Timer : MonoBehaviour
+	{
+		public LeapDispensed piece;
+		public float moved;
+		void Update() { if (piece.IsInMotion) moved += Time.deltaTime; }
 	}
 
 	static string Lf(string s) { return s.Replace("\r\n", "\n"); }
