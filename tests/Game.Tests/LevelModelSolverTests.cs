@@ -111,7 +111,7 @@ public class LevelModelSolverTests
 
 	/// <summary>A fire wall turned round a loop of arrows, with nowhere to land, fails its move.</summary>
 	[Fact]
-	public void FireWallGoingRoundALoopOfArrowsFails()
+	public async System.Threading.Tasks.Task FireWallGoingRoundALoopOfArrowsFails()
 	{
 		BoardData data = Data("#^^", "F^^");
 		data.GetCellData(1, 1).CellObjects[0].PushDirection = CellDirection.Right;
@@ -120,8 +120,8 @@ public class LevelModelSolverTests
 		SolveableBoard board = new SolveableBoard(data);
 
 		System.Threading.Tasks.Task<BoardMove> move = System.Threading.Tasks.Task.Run(() => Move(board, 0, 0, CellDirection.Right));
-		Assert.True(move.Wait(2000));
-		Assert.False(move.Result.willBeSuccessful);
+		Assert.Same(move, await System.Threading.Tasks.Task.WhenAny(move, System.Threading.Tasks.Task.Delay(2000)));
+		Assert.False((await move).willBeSuccessful);
 	}
 
 	/// <summary>The counter stops at the limit it is run with.</summary>
