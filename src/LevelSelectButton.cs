@@ -304,8 +304,9 @@ public class LevelSelectButton: MonoBehaviour
         // When the padding rows or columns are odd, the board sits half a cell off centre, and
         // this shifts the icon back by half a cell.
         // A cell is size over the longer side on both axes.
-        float centeringYOffset = ((rows - boardData.Rows) % 2) * 0.5f * (size / Mathf.Max(boardData.Rows, boardData.Cols));
-        float centeringXOffset = ((cols - boardData.Cols) % 2) * 0.5f * (size / Mathf.Max(boardData.Rows, boardData.Cols));
+        float cellSize = size / Mathf.Max(boardData.Rows, boardData.Cols);
+        float centeringYOffset = ((rows - boardData.Rows) % 2) * 0.5f * cellSize;
+        float centeringXOffset = ((cols - boardData.Cols) % 2) * 0.5f * cellSize;
 
         // The offset is added to the existing position, so calling BuildIcon twice on one button
         // moves the icon twice.

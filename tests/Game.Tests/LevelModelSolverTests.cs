@@ -43,6 +43,12 @@ public class LevelModelSolverTests
 		Assert.True(counter.HasSolutionsForBoard(board));
 		Assert.Equal(2, counter.ConstrainedNumSolutions);
 		Assert.Equal("2 (0 illegal)", counter.SolutionCount);
+
+		counter.Run(board, 1); // it stops at the limit it is run with
+
+		Assert.True(SpinWait.SpinUntil(() => counter.IsReady, 10000));
+		Assert.Equal(1, counter.ConstrainedNumSolutions);
+		Assert.Equal("1 (0 illegal) + More", counter.SolutionCount);
 	}
 
 	[Fact]
@@ -122,20 +128,6 @@ public class LevelModelSolverTests
 		System.Threading.Tasks.Task<BoardMove> move = System.Threading.Tasks.Task.Run(() => Move(board, 0, 0, CellDirection.Right));
 		Assert.Same(move, await System.Threading.Tasks.Task.WhenAny(move, System.Threading.Tasks.Task.Delay(2000)));
 		Assert.False((await move).willBeSuccessful);
-	}
-
-	/// <summary>The counter stops at the limit it is run with.</summary>
-	[Fact]
-	public void LevelSolutionsCounterStopsAtTheLimitItIsRunWith()
-	{
-		BoardData board = new FlashXMLLoader(Solvable).BoardData;
-		LevelSolutionsCounter counter = new LevelSolutionsCounter();
-
-		counter.Run(board, 1);
-
-		Assert.True(SpinWait.SpinUntil(() => counter.IsReady, 10000));
-		Assert.Equal(1, counter.ConstrainedNumSolutions);
-		Assert.Equal("1 (0 illegal) + More", counter.SolutionCount);
 	}
 
 	// Rows from the top; '.' empty, ':' two deep, '#' unusable, digit: leap dispenser of that many
