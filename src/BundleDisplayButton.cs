@@ -199,7 +199,7 @@ public class BundleDisplayButton : MonoBehaviour
 			return false;
 		float presentPrice = StoreKit.GetFormattedPriceValue(formattedPrice);
 		// -1 is the value treated here as unparseable.
-		if (presentPrice.Equals(-1f))
+		if (presentPrice.Equals(StoreKit.INVALID_FORMATTED_PRICE_VALUE))
 			return false;
 		bool areAllPricesEqual = StoreKit.AreAllFormattedPricesEqual(bundleContents);
 		if (!areAllPricesEqual)
@@ -207,7 +207,7 @@ public class BundleDisplayButton : MonoBehaviour
 		string singleContentItemId = bundleContents[0];
 		string singleFormattedPrice = StoreKit.GetFormattedPrice(singleContentItemId);
 		float singlePrice = StoreKit.GetFormattedPriceValue(singleFormattedPrice);
-		if (singlePrice.Equals(-1f))
+		if (singlePrice.Equals(StoreKit.INVALID_FORMATTED_PRICE_VALUE))
 			return false;
 
 		// E.g. three packs at 0.99 give 2.97, which is then rounded to a price-like figure below.
