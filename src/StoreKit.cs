@@ -746,7 +746,7 @@ public class StoreKit : MonoBehaviour {
 	public static float RoundToNearestTenthAndMinusAHundreth(float priceValue) {
 		// Example: 1.98 gives floor(20.3)/10 = 2.0, minus 0.01 = 1.99. Float rounding can leave a
 		// tiny error, so format the result before showing it.
-		return Mathf.Floor(priceValue * 10 + 0.5f) / 10 - (float)1 / 100; 
+		return Mathf.Floor(priceValue * 10 + 0.5f) / 10 - 1f / 100; 
 	}
 	
 	static int LastIndexOfInvalidNumericChar(string str) {
