@@ -51,7 +51,7 @@ public class PutLabelAfterLabel : MonoBehaviour
 	public void UpdateLayout()
 	{
 		follow.MarkAsChanged();
-		GeometryUtils.SetLocalY(transform, follow.transform.localPosition.y - (float)follow.relativeSize.y*follow.transform.localScale.y + offset);
+		GeometryUtils.SetLocalY(transform, follow.transform.localPosition.y - follow.relativeSize.y*follow.transform.localScale.y + offset);
 		UILabel myLabel = GetComponent<UILabel>();
 		if(myLabel)
 		{

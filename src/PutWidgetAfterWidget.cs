@@ -41,14 +41,14 @@ public class PutWidgetAfterWidget : MonoBehaviour
 			if(willCenter)
 				GeometryUtils.SetLocalY(transform, follow.transform.localPosition.y);
 			else
-				GeometryUtils.SetLocalY(transform, follow.transform.localPosition.y - (float)follow.relativeSize.y*follow.transform.localScale.y + offset);
+				GeometryUtils.SetLocalY(transform, follow.transform.localPosition.y - follow.relativeSize.y*follow.transform.localScale.y + offset);
 		}
 		else // Horizontal
 		{
 			if(willCenter)
 				GeometryUtils.SetLocalX(transform, follow.transform.localPosition.x);
 			else
-				GeometryUtils.SetLocalX(transform, follow.transform.localPosition.x + (float)follow.relativeSize.x*follow.transform.localScale.x + offset);
+				GeometryUtils.SetLocalX(transform, follow.transform.localPosition.x + follow.relativeSize.x*follow.transform.localScale.x + offset);
 				
 		}
 	}
