@@ -109,7 +109,7 @@ public class LevelSequence : MonoBehaviour {
 			// The placeholder id falls back to the object's name; any other id is localised using
 			// the key "{productIdentifier}".
 			if (!productIdentifier.Equals("com.nordalia.puzzleretreat.?????")) {
-				return Strings.LocalisedStringWithKey((string)("{" + productIdentifier + "}"));
+				return Strings.LocalisedStringWithKey("{" + productIdentifier + "}");
 			} else {
 				return name;
 			}

@@ -51,7 +51,7 @@ public class MenuObject : MonoBehaviour
 			return;
 		}
 		if (title == null) {
-			title = string.IsNullOrEmpty(titleKey) ? string.Empty : (string)Strings.LocalisedStringWithKey(titleKey);
+			title = string.IsNullOrEmpty(titleKey) ? string.Empty : Strings.LocalisedStringWithKey(titleKey);
 		}
 		banner.Show(title, number, activeSequence);
 	}

@@ -35,7 +35,7 @@ public class TerminateWithBackButton : MonoBehaviour {
 					// The title is left empty except on WP8. The alert reports the result by
 					// sending the message CancelQuit or ConfirmQuit to this GameObject's name, so
 					// renaming these methods breaks the dialog.
-					Alert.ShowConfirmAlert(DeviceUtils.IsWP8 ? (string)Strings.QuitTitle : string.Empty, (string)Strings.QuitMessage, (string)Strings.Cancel, (string)Strings.InfoDialogDismiss, gameObject.name, "CancelQuit", "ConfirmQuit");
+					Alert.ShowConfirmAlert(DeviceUtils.IsWP8 ? Strings.QuitTitle : string.Empty, Strings.QuitMessage, Strings.Cancel, Strings.InfoDialogDismiss, gameObject.name, "CancelQuit", "ConfirmQuit");
 				}
 			}
 		}
