@@ -26,10 +26,10 @@ public class TerminateWithBackButton : MonoBehaviour {
 				// The back key is ignored while menu and title input are disabled, so no prompt
 				// stacks over other modal states.
 				if (MenuManager.MenuInputEnabled || MenuManager.TitleScreenInputEnabled) {
-					HandyHint hH = FindObjectOfType (typeof(HandyHint)) as HandyHint;
+					HandyHint handyHint = FindObjectOfType (typeof(HandyHint)) as HandyHint;
 
-					if (hH != null) {
-						hH.InteruptHandHint ();
+					if (handyHint != null) {
+						handyHint.InteruptHandHint ();
 					}
 
 					// The title is left empty except on WP8. The alert reports the result by
@@ -46,10 +46,10 @@ public class TerminateWithBackButton : MonoBehaviour {
 	/// </summary>
 	void CancelQuit()
 	{
-		HandyHint hH = FindObjectOfType (typeof(HandyHint)) as HandyHint;
+		HandyHint handyHint = FindObjectOfType (typeof(HandyHint)) as HandyHint;
 		
-		if (hH != null) {
-			hH.CheckToRetriggerHandHint ();
+		if (handyHint != null) {
+			handyHint.CheckToRetriggerHandHint ();
 		}
 	}
 
