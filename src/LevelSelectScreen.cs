@@ -70,8 +70,7 @@ public class LevelSelectScreen : MonoBehaviour
 
         // The grid decides the final positions, per-line count and button scale from the screen
         // size, so it runs after every button exists.
-        MakeGridCompatible mgc =  buttonPanel.GetComponentInChildren<MakeGridCompatible>();
-        mgc.Initialise(buttons);
+        buttonPanel.GetComponentInChildren<MakeGridCompatible>().Initialise(buttons);
 
         BuildRails();
     }
@@ -91,8 +90,8 @@ public class LevelSelectScreen : MonoBehaviour
         // Rows are counted from one; the first row always scrolls to the top, and the last row
         // gives a full scroll.
         int row = (index / grid.maxPerLine) + 1; 
-        int numRows = Mathf.CeilToInt((float)buttons.Length / (float)grid.maxPerLine);
-        float scrollPercent = (float)row / (float)numRows;
+        int numRows = Mathf.CeilToInt((float)buttons.Length / grid.maxPerLine);
+        float scrollPercent = (float)row / numRows;
         if (row <= 1)
         {
             scrollPercent = 0;
@@ -118,10 +117,10 @@ public class LevelSelectScreen : MonoBehaviour
             float w = gridComponent.cellWidth;
             // Rails are centred on the grid columns; with 3 columns of width w they sit at -w, 0
             // and w.
-            float left = -((float)numRails / 2.0f) * w + w/2;
+            float left = -(numRails / 2.0f) * w + w/2;
             const float SCALE = 4.0f;
             // More columns give thinner rails, so 4 columns use scale 1 and 2 columns use scale 2.
-            float scale = SCALE / (float)numRails;
+            float scale = SCALE / numRails;
             for (int i = 0; i < numRails; i++)
             {
                 GameObject newRail = Instantiate(railsPrefab) as GameObject;

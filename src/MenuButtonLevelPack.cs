@@ -248,9 +248,9 @@ public class MenuButtonLevelPack : MonoBehaviour
             // capped by the board count so a short pack is still centred. An empty boardData gives
             // zero columns and a division by zero.
             int cols = Mathf.Min(this.levelPackIconsMesh.numCols, this.levelSequence.boardData.Length);
-            int rows = Mathf.CeilToInt((float)this.levelSequence.boardData.Length / (float)cols);
-            float localWidthSize = (float)cols / 2.0f * this.levelPackIconsMesh.transform.localScale.x;
-            float localHeightSize = (float)rows / 2.0f * this.levelPackIconsMesh.transform.localScale.y;
+            int rows = Mathf.CeilToInt((float)this.levelSequence.boardData.Length / cols);
+            float localWidthSize = cols / 2.0f * this.levelPackIconsMesh.transform.localScale.x;
+            float localHeightSize = rows / 2.0f * this.levelPackIconsMesh.transform.localScale.y;
             float xpos = -localWidthSize;
             float ypos = this.yOffsetLevelIcons + localHeightSize;
             this.levelPackIconsMesh.transform.localPosition = new Vector3(xpos, ypos, this.zOffsetIconsMesh);
