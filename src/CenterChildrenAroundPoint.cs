@@ -20,20 +20,20 @@ public class CenterChildrenAroundPoint : MonoBehaviour
 		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(transform);
 		if(sizeOverrides.x>0)
 		{
-			GeometryUtils.SetLocalX(transform, -sizeOverrides.x/1 + centerPoint.x);
+			GeometryUtils.SetLocalX(transform, -sizeOverrides.x + centerPoint.x);
 		}
 		else
 		{
-			GeometryUtils.SetLocalX(transform, bounds.extents.x*-1 + centerPoint.x);
+			GeometryUtils.SetLocalX(transform, -bounds.extents.x + centerPoint.x);
 		}
 		// A size override above zero is used in place of the measured bounds on that axis.
 		if(sizeOverrides.y>0)
 		{
-			GeometryUtils.SetLocalY(transform, sizeOverrides.y/-1 + centerPoint.y);
+			GeometryUtils.SetLocalY(transform, -sizeOverrides.y + centerPoint.y);
 		}
 		else
 		{
-			GeometryUtils.SetLocalY(transform, bounds.extents.y/-1 + centerPoint.y);
+			GeometryUtils.SetLocalY(transform, -bounds.extents.y + centerPoint.y);
 		}
 	}
 }

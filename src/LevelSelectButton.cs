@@ -281,9 +281,9 @@ public class LevelSelectButton: MonoBehaviour
 
         // scale the board to meet the size 
 
-        float cellPixelHeight = Mathf.Max((boardData.Rows / 8f), (boardData.Cols / 6f));
+        float boardSizeRatio = Mathf.Max((boardData.Rows / 8f), (boardData.Cols / 6f));
         // Handle larger boards
-        float size = Mathf.Lerp(minMustFitSize, maxMustFitSize, Mathf.Clamp01(cellPixelHeight));
+        float size = Mathf.Lerp(minMustFitSize, maxMustFitSize, Mathf.Clamp01(boardSizeRatio));
 
         float xScale, yScale;
         if (boardData.Rows > boardData.Cols)

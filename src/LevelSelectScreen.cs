@@ -64,8 +64,6 @@ public class LevelSelectScreen : MonoBehaviour
             int levelId = levelSequence.boardData[i].data.LevelId;
             BoardData.DifficultyRatingType difficultyRating = levelSequence.boardData[i].data.DifficultyRating;
             buttonClone.Init(levelSequence, i, UserData.HasCompletedLevel(levelId), false, levelId == lastPlayedLevelId, difficultyRating);
-
-            buttons[i] = buttonClone;
         }
 
         // The grid decides the final positions, per-line count and button scale from the screen

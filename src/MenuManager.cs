@@ -646,7 +646,7 @@ public class MenuManager : MonoBehaviour
 		// used for incremental loading.
 		if (!ObjectCache.Instance.CanAccomodateLevel(data)) {
 			showingSpinner = true;
-			ActivityIndicator.Show(false, 0.5f, 0.33333334f);
+			ActivityIndicator.Show(false, 0.5f, 1f / 3);
 			yield return StartCoroutine(menuTrans.ShowLoading());
 			ObjectCache.Instance.AccomodateLevel(data);
 		} else if(menuTrans.minWaitTime > ObjectCache.LoadTimeBuffer) {

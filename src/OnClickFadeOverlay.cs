@@ -140,7 +140,7 @@ public class OnClickFadeOverlay : MonoBehaviour
 		float initAlpha = this.alphaValue;
 		// Fade time scales with the distance left to cover. With fadeOutSpeed 0.2, fading out from
 		// 0.3 takes 0.3 * 0.2 = 0.06 s.
-		float percentToFade =  Mathf.Abs((alphaTarget - this.alphaValue)/(1));
+		float percentToFade =  Mathf.Abs(alphaTarget - this.alphaValue);
 		
 		float fadeTime = percentToFade * ((alphaTarget==0) ? fadeOutSpeed : fadeInSpeed);
 		Color c = overlay.color;
