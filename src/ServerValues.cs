@@ -190,8 +190,8 @@ public class ServerValues : MonoBehaviour
 				devicePlatform = "ipad";
 			
 			Vector2 screenDimensions = ScreenUtil.Size;
-			string screenWidth = ((float)screenDimensions.x * USABLE_SCREEN_PERCENTAGE).ToString();
-			string screenHeight = ((float)screenDimensions.y * USABLE_SCREEN_PERCENTAGE).ToString();
+			string screenWidth = (screenDimensions.x * USABLE_SCREEN_PERCENTAGE).ToString();
+			string screenHeight = (screenDimensions.y * USABLE_SCREEN_PERCENTAGE).ToString();
 			
 			Dictionary<string, string> getParams = new Dictionary<string, string>();
 			getParams.Add("model", devicePlatform);
@@ -424,8 +424,8 @@ public class ServerValues : MonoBehaviour
 					// missing or does not parse, the stored minimum for that bundle is left as is.
 					string minPacksToPurchase = System.Convert.ToString(jsonObj["minPacksToPurchase"]);
 					int minPackValue = PromoPurchase.GetMinLevelPacksToPurchaseInPromo(bundleSku.ToString());
-					bool validExpiryTime = int.TryParse(minPacksToPurchase, out minPackValue);
-					if(validExpiryTime)
+					bool validMinPacks = int.TryParse(minPacksToPurchase, out minPackValue);
+					if(validMinPacks)
 					{
 						SetMinimumPurchaseableInBundle(bundleSku.ToString(), minPackValue );
 					}
