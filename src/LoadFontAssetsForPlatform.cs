@@ -62,7 +62,7 @@ public class LoadFontAssetsForPlatform : MonoBehaviour
         
         bool applyOverride = false;
         // With a 1024 camera height and a 2048 pixel screen this gives 0.5.
-        float pSize = rootCameraHeight/(float)ScreenUtil.Size.y;
+        float pSize = rootCameraHeight/ScreenUtil.Size.y;
 
         // Buckets are checked in descending order and the first height the screen exceeds wins, so
         // the -1 entry catches any screen over 600 high.
@@ -82,7 +82,7 @@ public class LoadFontAssetsForPlatform : MonoBehaviour
                     applyOverride = true;
                     // A 1400 pixel screen in bucket 1 is clamped to 1280, giving 1024 / 1280 =
                     // 0.8.
-                    pSize = rootCameraHeight/(float)Mathf.Clamp(ScreenUtil.Size.y, minPixelSize, maxPixelSize);
+                    pSize = rootCameraHeight/Mathf.Clamp(ScreenUtil.Size.y, minPixelSize, maxPixelSize);
                 }
                 
                 hasFoundBucket = true;

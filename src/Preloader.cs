@@ -58,7 +58,7 @@ public class Preloader : MonoBehaviour
 		// Each scene gets one share and the object cache an extra one. With 3 scenes each share is
 		// 0.25.
 		int count = levelToLoadIndex.Length + 1; // for the object cache
-        float perItem = 1.0f / (float)count;
+        float perItem = 1.0f / count;
         float complete = 0.0f;
         
 

@@ -17,6 +17,6 @@ public class ScreenUtil
 	/// Width over height, e.g. 0.5625 for a 720 x 1280 portrait screen.
 	/// </summary>
 	public static float CurrentRatio {
-		get { return (float)Screen.width / (float)Screen.height; }
+		get { return (float)Screen.width / Screen.height; }
 	}
 }
