@@ -69,8 +69,7 @@ public class PersistantStore
 		if (PlayerPrefs.HasKey(key))
 		{
 			// long.Parse throws if the key holds a value that was not written by SaveLong.
-			long retVal = long.Parse(PlayerPrefs.GetString(key));
-			return retVal;
+			return long.Parse(PlayerPrefs.GetString(key));
 		}
 		else
 		{

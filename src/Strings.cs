@@ -9,8 +9,7 @@ public class Strings {
 
 	public static LocalisedString LocalisedStringWithKey(string key)
 	{
-		LocalisedString s = new LocalisedString (key);
-		return s;
+		return new LocalisedString (key);
 	}
 	
 	// Dialogs
