@@ -23,11 +23,11 @@ public class AndroidAlerts {
 	public static void ShowDialogOK(string title, string message, string okButton) {
 		// The activity name is read from settings on every call, so a changed setting applies to
 		// the next dialog. The using block disposes the Java class handle once the call returns.
-		using (AndroidJavaClass obj_Class = new AndroidJavaClass(GameConfiguration.GetGameSettings<GameSettingsAndroid>().activityName)) {
+		using (AndroidJavaClass activity = new AndroidJavaClass(GameConfiguration.GetGameSettings<GameSettingsAndroid>().activityName)) {
 			// CallStatic picks the Java static method by name and argument count and types. Any
 			// change to the name or argument order here must match the activity, or it fails at
 			// runtime rather than at compile time.
-			obj_Class.CallStatic("ShowDialogOK", title, message, okButton);
+			activity.CallStatic("ShowDialogOK", title, message, okButton);
 		}
 	}
 	
@@ -53,10 +53,10 @@ public class AndroidAlerts {
 	/// Method to call on the specified callbackObj
 	/// </param>
 	public static void ShowDialogOK(string title, string message, string okButton, string callbackObj, string callbackFunc) {
-		using (AndroidJavaClass obj_Class = new AndroidJavaClass(GameConfiguration.GetGameSettings<GameSettingsAndroid>().activityName)) {
+		using (AndroidJavaClass activity = new AndroidJavaClass(GameConfiguration.GetGameSettings<GameSettingsAndroid>().activityName)) {
 			// This has the same Java name as the three-string call, so only the argument count
 			// selects the overload with callbacks.
-			obj_Class.CallStatic("ShowDialogOK", title, message, okButton, callbackObj, callbackFunc);
+			activity.CallStatic("ShowDialogOK", title, message, okButton, callbackObj, callbackFunc);
 		}
 	}
 	
@@ -87,10 +87,10 @@ public class AndroidAlerts {
 	/// Method to call on the specified callbackObj.
 	/// </param>
 	public static void ShowDialogOKCancel(string title, string message, string okButton, string cancelButton, string callbackObj, string callbackFunc) {
-		using (AndroidJavaClass obj_Class = new AndroidJavaClass(GameConfiguration.GetGameSettings<GameSettingsAndroid>().activityName)) {
+		using (AndroidJavaClass activity = new AndroidJavaClass(GameConfiguration.GetGameSettings<GameSettingsAndroid>().activityName)) {
 			// The callback object and method are passed as plain names, not references. Renaming
 			// the scene object or method breaks the link with no compile error.
-			obj_Class.CallStatic("ShowDialogOKCancel", title, message, okButton, cancelButton, callbackObj, callbackFunc);
+			activity.CallStatic("ShowDialogOKCancel", title, message, okButton, cancelButton, callbackObj, callbackFunc);
 		}
 	}
 
@@ -135,8 +135,8 @@ public class AndroidAlerts {
 	public static void ShowDialogComplex(string title, string message, string okButton, string cancelButton, string altButton, string callbackObj,
 		string callbackSuccessFunc, string callbackFailureFunc, string callBackAltFunc) {
 		
-		using (AndroidJavaClass obj_Class = new AndroidJavaClass(GameConfiguration.GetGameSettings<GameSettingsAndroid>().activityName)) {
-			obj_Class.CallStatic("ShowDialogComplex", title, message, okButton, cancelButton, altButton, callbackObj, callbackSuccessFunc, callbackFailureFunc, callBackAltFunc);
+		using (AndroidJavaClass activity = new AndroidJavaClass(GameConfiguration.GetGameSettings<GameSettingsAndroid>().activityName)) {
+			activity.CallStatic("ShowDialogComplex", title, message, okButton, cancelButton, altButton, callbackObj, callbackSuccessFunc, callbackFailureFunc, callBackAltFunc);
 		}
 	}
 	
@@ -147,9 +147,9 @@ public class AndroidAlerts {
 	public static void ShowDialog(string title, string message, string okButton, string cancelButton, string altButton, string callbackObj,	
 		string callbackSuccessFunc, string callbackFailureFunc, string callbackAltFunc) {
 		
-		using (AndroidJavaClass obj_Class = new AndroidJavaClass(GameConfiguration.GetGameSettings<GameSettingsAndroid>().activityName)) {
+		using (AndroidJavaClass activity = new AndroidJavaClass(GameConfiguration.GetGameSettings<GameSettingsAndroid>().activityName)) {
 			// The callback names follow the same order as the button texts: ok, cancel, alt.
-			obj_Class.CallStatic("ShowDialog", title, message, okButton, cancelButton, altButton, callbackObj, callbackSuccessFunc, callbackFailureFunc, callbackAltFunc);
+			activity.CallStatic("ShowDialog", title, message, okButton, cancelButton, altButton, callbackObj, callbackSuccessFunc, callbackFailureFunc, callbackAltFunc);
 		}
 	}
 #endregion
