@@ -126,17 +126,17 @@ public class SnapToLastActivatedDispenser : MonoBehaviour
     }
 
     protected void Update() {
-        // Despite the name this lists every dispenser on the board, so the count comparison below
+        // This lists every dispenser on the board, so the count comparison below
         // means every dispenser is complete.
-        List<Dispenser> currentlyActivatedDispensers = Board.board.GetCellObjectsOfType<Dispenser>();
+        List<Dispenser> boardDispensers = Board.board.GetCellObjectsOfType<Dispenser>();
         if (activatedDispensers != null) {
             List<Dispenser> deactivatedDispensers = new List<Dispenser>();
-            foreach (Dispenser dispenser in currentlyActivatedDispensers) {
+            foreach (Dispenser dispenser in boardDispensers) {
                 if (dispenser.Complete() && !activatedDispensers.Contains(dispenser)) {
                     hitCollider.enabled = true;
                     activatedDispensers.Add(dispenser);
                     lastActivatedDispenser = dispenser;
-                    bool allAreActivated = activatedDispensers.Count == currentlyActivatedDispensers.Count;
+                    bool allAreActivated = activatedDispensers.Count == boardDispensers.Count;
                     // When the last dispenser completes the undo symbol is hidden, since the level
                     // is finished.
                     undo.gameObject.SetActive(!allAreActivated);
