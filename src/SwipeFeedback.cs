@@ -178,7 +178,7 @@ public class SwipeFeedback : MonoBehaviour {
 	{
 		// Only when both soil and leap objects are on the cell does the soil animation play
 		// instead of the negative marker.
-		bool haveSoil = true;
+		bool useNegativeMarker = true;
 
 		SoilDispensed soil = cell.GetCellObjectOfType(CellObjectType.SoilDispensed) as SoilDispensed;
 		if (soil != null)
@@ -186,11 +186,11 @@ public class SwipeFeedback : MonoBehaviour {
 			LeapDispensed leap = cell.GetCellObjectOfType(CellObjectType.LeapDispensed) as LeapDispensed;
 			if (leap != null)
 			{
-				haveSoil = false;
+				useNegativeMarker = false;
 			}
 		}
 
-		if  (haveSoil)
+		if  (useNegativeMarker)
 		{
 			marker.FadeInNegativeMarker(delayBetweenEachCell);
 		}
