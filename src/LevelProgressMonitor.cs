@@ -258,8 +258,8 @@ public class LevelProgressMonitor : MonoBehaviour {
 		SharePromptMetricEvent.RegisterPositiveResponse();
 		// The activity class name comes from the Android settings; the Java side must provide a
 		// static ShowShareList method taking three strings.
-		using (AndroidJavaClass jc2 = new AndroidJavaClass(GameConfiguration.GetGameSettings<GameSettingsAndroid>().activityName)) {
-			jc2.CallStatic("ShowShareList", (string)Strings.ShareListTitle, (string)Strings.ShareExtraSubject, Strings.ShareExtraText + "\n\nhttp://www.game-download.example/download");
+		using (AndroidJavaClass activityClass = new AndroidJavaClass(GameConfiguration.GetGameSettings<GameSettingsAndroid>().activityName)) {
+			activityClass.CallStatic("ShowShareList", (string)Strings.ShareListTitle, (string)Strings.ShareExtraSubject, Strings.ShareExtraText + "\n\nhttp://www.game-download.example/download");
 		}
 	}
 
