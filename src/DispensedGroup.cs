@@ -63,7 +63,7 @@ public abstract class DispensedGroup : MonoBehaviour
         for (int i = 0; i < objects.Length; i++)
         {
             // If we're considering distance in our anim, then we'll multiply the base move time by (i+1) (where i+1 ranges from 1 to num objects)
-            float moveTime = considerDistance ? baseMoveTime * ((float)(i + 1)) : baseMoveTime;
+            float moveTime = considerDistance ? baseMoveTime * (i + 1) : baseMoveTime;
             
             // We reverse the order in which we visit the resting cells, since the first thing we need to do is
             // move the items n spaces, where n is the length of restingCells -1. The second object needs to move
