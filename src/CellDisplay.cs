@@ -55,8 +55,7 @@ public class CellDisplay : CellObject {
 
 	public override CellObject.SavedState GetSavedState ()
 	{
-		CellObject.SavedState state = new CellObject.SavedState(this);
-		return state;
+		return new CellObject.SavedState(this);
 	}
 	
 	public override void RestoreSavedState (CellObject.SavedState state)

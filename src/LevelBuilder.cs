@@ -147,8 +147,7 @@ public class LevelBuilder : MonoBehaviour
 	private GameObject CreateObject(CellObjectType type, GameObject parent, Vector3 worldPosition, string name = null)
 	{
 		// Objects come from a pool, so the name and parent are reassigned on every reuse.
-		CellObject obj = ObjectCache.Get(type);
-		GameObject gameObject = obj.gameObject;
+		GameObject gameObject = ObjectCache.Get(type).gameObject;
 		gameObject.transform.parent = parent.transform;
 		gameObject.transform.localPosition = worldPosition;
 		
