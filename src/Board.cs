@@ -86,12 +86,12 @@ public class Board : MonoBehaviour, IBoard
 	}
 	
 	public Coords GetCellCoords(Vector3 worldPosition) {
-		float xx = worldPosition.x - left - halfCellWidth;
-		float yy = worldPosition.y - bottom - halfCellHeight;
+		float offsetX = worldPosition.x - left - halfCellWidth;
+		float offsetY = worldPosition.y - bottom - halfCellHeight;
 		// Rounding to the nearest centre means positions past the board edge give coordinates
 		// outside the grid.
-		int col = Mathf.RoundToInt(xx / cellWidth);
-		int row = Mathf.RoundToInt(yy / cellHeight);
+		int col = Mathf.RoundToInt(offsetX / cellWidth);
+		int row = Mathf.RoundToInt(offsetY / cellHeight);
 		return new Coords(row, col);
 	}
 	
@@ -106,8 +106,8 @@ public class Board : MonoBehaviour, IBoard
 	}
 	
 	public ICell GetCell(Vector3 worldPosition) {
-		Coords co = GetCellCoords(worldPosition);
-		return GetCell(co.row, co.col);
+		Coords coords = GetCellCoords(worldPosition);
+		return GetCell(coords.row, coords.col);
 	}
 	
 	public bool IsAnythingDispensing() {		
@@ -142,7 +142,7 @@ public class Board : MonoBehaviour, IBoard
 		}
 		for(int r = 0; r < rowsHigh; r++) {
 			for(int c = 0; c < colsWide; c++) {
-				ICell cell = (ICell) GetCell(r, c);
+				ICell cell = GetCell(r, c);
 				ICellObject[] cellObjects = cell.GetCellObjects();
 				foreach(ICellObject o in cellObjects) {
 					if (o == co) {
@@ -161,7 +161,7 @@ public class Board : MonoBehaviour, IBoard
 		List<T> found = new List<T>();
 		for(int r = 0; r < rowsHigh; r++) {
 			for(int c = 0; c < colsWide; c++) {
-				ICell cell = (ICell) GetCell(r, c);
+				ICell cell = GetCell(r, c);
 				ICellObject[] cellObjects = cell.GetCellObjects();
 				foreach(CellObject o in cellObjects) {
 					if (o is T) {
@@ -182,7 +182,7 @@ public class Board : MonoBehaviour, IBoard
 		// Return all the cell objects back to the cell object cache:
 		for(int r = 0; r < rowsHigh; r++) {
 			for(int c = 0; c < colsWide; c++) {
-				ICell cell = (ICell) GetCell(r, c);
+				ICell cell = GetCell(r, c);
 				ICellObject[] cellObjects = cell.GetCellObjects();
 				foreach(CellObject o in cellObjects) {
 					if (o.Initialised) {
