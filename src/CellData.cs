@@ -86,9 +86,9 @@ public class CellData
 		if (!useable) {
 			Debug.LogError("You cannot add CellObjectData to an unuseable cell");
 		}
-		CellObjectData[] newCellObjects = cellObjects;
-		cellObjects = new CellObjectData[newCellObjects.Length+1];
-		newCellObjects.CopyTo(cellObjects, 0);
+		CellObjectData[] oldCellObjects = cellObjects;
+		cellObjects = new CellObjectData[oldCellObjects.Length+1];
+		oldCellObjects.CopyTo(cellObjects, 0);
 		cellObjects[cellObjects.Length-1] = data;
 	}
 	
