@@ -20,7 +20,7 @@ public class DirectionUtils
 	/// Returns the name of the opposite direction, for example Up gives "Down". Callers relying on
 	/// the name must expect this inversion.
 	/// </summary>
-	public static string DirectionToString(CellDirection direction) {
+	public static string InverseDirectionToString(CellDirection direction) {
 		switch (direction) {
 		case CellDirection.Up:
 			return "Down";
@@ -43,7 +43,7 @@ public class DirectionUtils
 	/// <summary>
 	/// Vectors are built as (col, row), so x follows columns and y follows rows.
 	/// </summary>
-	public static CellDirection DirectionBetweelCells(ICell A, ICell B) {
+	public static CellDirection DirectionBetweenCells(ICell A, ICell B) {
 		return DirectionBetweenPoints(new Vector3(A.col,A.row), new Vector3(B.col,B.row));
 	}
 
