@@ -94,9 +94,7 @@ public class FireWallSolver : MoveSolver {
 								// Takes the first other cell holding a portal with the same pair
 								// id. The pair's partner is assumed to exist, or indexing [0]
 								// throws.
-								ICell newCell = IBoardUtils.GetCellsWithCellObjectOfSameTypeAndHeight(board, portal, nextCell)[0];
-								
-								nextCell = newCell;
+								nextCell = IBoardUtils.GetCellsWithCellObjectOfSameTypeAndHeight(board, portal, nextCell)[0];
 								
 							} else {
 								backwardsPortalPairId = -1;
@@ -218,9 +216,7 @@ public class LeapingMoveSolver : MoveSolver
 								// go through the portal
 								backwardsPortalPairId = portal.Height;
 								
-								ICell newCell = IBoardUtils.GetCellsWithCellObjectOfSameTypeAndHeight(board, portal, nextCell)[0];
-								
-								nextCell = newCell;
+								nextCell = IBoardUtils.GetCellsWithCellObjectOfSameTypeAndHeight(board, portal, nextCell)[0];
 								
 							} else {
 								backwardsPortalPairId = -1;
