@@ -55,22 +55,21 @@ public class FlashXMLLoader {
     private void Run() {
         XMLNode rootNode = XMLReader.Read(xmlData);
         XMLNode board_xml = rootNode.children[0];
-        // Despite the name this holds the row count.
-        int cols_high = int.Parse(board_xml.attributes["cellsHigh"]);
+        int rows_high = int.Parse(board_xml.attributes["cellsHigh"]);
         int cols_wide = int.Parse(board_xml.attributes["cellsWide"]);
-        int undo_limit = -1;
-        int restart_limit = -1;
+        int undo_limit = BoardData.INFINITE;
+        int restart_limit = BoardData.INFINITE;
         if (board_xml.attributes.ContainsKey("undoLimit")) {
             undo_limit = int.Parse(board_xml.attributes["undoLimit"]);
             // Any negative limit becomes -1, the same value used when the attribute is absent.
             if (undo_limit < 0) {
-                undo_limit = -1;
+                undo_limit = BoardData.INFINITE;
             }
         }        
         if (board_xml.attributes.ContainsKey("restartLimit")) {
             restart_limit = int.Parse(board_xml.attributes["restartLimit"]);
             if (restart_limit < 0) {
-                restart_limit = -1;
+                restart_limit = BoardData.INFINITE;
             }
         }        
 
@@ -85,9 +84,9 @@ public class FlashXMLLoader {
                     if (hintNode.tagName.Equals("hint")) {
                         // The XML counts rows from the top while the board counts from the bottom.
                         // With 8 rows, XML row 0 becomes board row 7.
-                        int fromRow = cols_high - int.Parse(hintNode.attributes["fromRow"]) - 1;
+                        int fromRow = rows_high - int.Parse(hintNode.attributes["fromRow"]) - 1;
                         int fromCol = int.Parse(hintNode.attributes["fromCol"]);
-                        int toRow = cols_high - int.Parse(hintNode.attributes["toRow"]) - 1;
+                        int toRow = rows_high - int.Parse(hintNode.attributes["toRow"]) - 1;
                         int toCol = int.Parse(hintNode.attributes["toCol"]);
                         BoardData.TutorialAction tutorialAction = new BoardData.TutorialAction();
                         tutorialAction.fromRow = fromRow;
@@ -101,14 +100,14 @@ public class FlashXMLLoader {
         }
 
         board = ScriptableObject.CreateInstance<SavedBoardData>();
-        board.data.Init(cols_high, cols_wide, undo_limit, restart_limit, tutorialActions);
+        board.data.Init(rows_high, cols_wide, undo_limit, restart_limit, tutorialActions);
         
         for (int i = 0; i < board_xml.numChildren; i++) { 
             XMLNode cell_node = board_xml.children[i];
             if (cell_node.tagName.Equals("cell")) {
                 // Each cell element is expected to have its state node as its first child.
                 XMLNode state_node = cell_node.children[0];
-                int row = cols_high - int.Parse(cell_node.attributes["row"]) - 1;
+                int row = rows_high - int.Parse(cell_node.attributes["row"]) - 1;
                 int col = int.Parse(cell_node.attributes["col"]);
                 int type = int.Parse(cell_node.attributes["type"]);
 
@@ -126,7 +125,7 @@ public class FlashXMLLoader {
                 }
                 
                 // Cells outside the declared size are skipped without an error.
-                if (row < 0 || col < 0 || row >= cols_high || col >= cols_wide) {
+                if (row < 0 || col < 0 || row >= rows_high || col >= cols_wide) {
                     // cell is off board
                     continue;
                 }
