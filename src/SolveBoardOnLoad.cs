@@ -72,15 +72,15 @@ public class SolveBoardOnLoad : MonoBehaviour
             var cell = solution.SolvedBoard.GetObjectById(move.ObjectIdentifier).Cell;
             
             // Get dispenser
-            Dispenser d = ((Cell)board.GetCell(cell.row, cell.col)).GetCellObject<Dispenser>();
+            Dispenser dispenser = ((Cell)board.GetCell(cell.row, cell.col)).GetCellObject<Dispenser>();
 
-            if(d != null)
+            if(dispenser != null)
             {
                 Debug.Log(
                     string.Format("Activate[{0}x{1}] in dir {2}", cell.row, cell.col, move.Direction)
                     );
 
-                d.ActivateInDirection(move.Direction, 0.25f);
+                dispenser.ActivateInDirection(move.Direction, 0.25f);
             }
 
             // Plays each move 0.5 s apart, longer than the 0.25 s activation.
