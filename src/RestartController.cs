@@ -98,8 +98,6 @@ public class RestartController : MonoBehaviour
 	private void SetThumb(float x)
 	{
 		slid = x;
-		Vector3 pos = thumb.localPosition;
-		pos.x = x;
-		thumb.localPosition = pos;
+		GeometryUtils.SetLocalX(thumb, x);
 	}
 }
